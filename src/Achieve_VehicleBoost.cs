@@ -1,0 +1,76 @@
+using UnityEngine;
+
+/// <summary>
+/// Achievement that finishes once every boost rank of one vehicle reaches LevelBoost; FinishStage 3
+/// marks it finished.
+/// </summary>
+public class Achieve_VehicleBoost : AchieveBase
+{
+    public string VehicleKey;
+
+    public int LevelBoost = 1;
+
+    public override void Active()
+    {
+        base.Active();
+
+        // Checked right after subscribing, so ranks reached before activation still count.
+        PlayerInfo.OnVehicleBoost += OnVehicleBoost;
+
+        Check();
+
+        return ;
+    }
+
+    public override void Inactive()
+    {
+        PlayerInfo.OnVehicleBoost -= OnVehicleBoost;
+
+        base.Inactive();
+
+        return ;
+    }
+    
+    void Update()
+    {
+
+    }
+
+    void Check()
+    {
+        if (PlayerInfo.Instance.VehicleInfos.ContainsKey(VehicleKey) == false)
+        {
+            return ;
+        }
+
+        // The minimum over the first three boost ranks; starting at 5 means any rank above 5 is
+        // read as 5.
+        int fm_2 = 5;
+        for (int i = 0; i < 3; ++i)
+        {
+            int fm_1 = PlayerInfo.Instance.VehicleInfos[VehicleKey].BoostRanks[i];
+            fm_2 = Mathf.Min(fm_1, fm_2);
+        }
+
+        // Only an exact match finishes it; ranks of 3, 2, 2 with LevelBoost 2 finish, while 3, 3,
+        // 3 does not.
+        if (fm_2 == LevelBoost && FinishStage != 3)
+        {
+            FinishStage = 3;
+        }
+
+        return ;
+    }
+
+    void OnVehicleBoost(string key, int idx, int prev, int curt)
+    {
+        if (key != VehicleKey)
+        {
+            return ;
+        }
+
+        Check();
+
+        return ;
+    }
+}

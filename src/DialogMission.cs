@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members of its own beyond DialogBase.
+/// </summary>
+public class DialogMission : DialogBase
+{
+}
