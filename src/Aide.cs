@@ -125,9 +125,9 @@ public class Aide : MonoBehaviour
         }
         set
         {
-            // The fire-interval multiplier is computed from the level before the new value is
-            // stored. It eases from 1 at level 0 to 0.33 at AideRankMax minus 1.
-            AttachGun.AttribModShootInterval.SetMul("AideRT", Mathf.Lerp(1f, 0.33f, (float)m_cur_level / (float)(AideDB.AideRankMax - 1)));
+            // The fire-interval multiplier follows the new level: it eases from 1 at level 0 to
+            // 0.33 at AideRankMax minus 1.
+            AttachGun.AttribModShootInterval.SetMul("AideRT", Mathf.Lerp(1f, 0.33f, (float)value / (float)(AideDB.AideRankMax - 1)));
             m_aide_prog.Title = value;
 
             m_cur_level = value;

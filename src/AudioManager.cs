@@ -182,7 +182,7 @@ public class AudioManager : MonoBehaviour
         return ;
     }
 
-    public AudioSource Play(AudioClip ac, bool loop, bool uniq, float volumn)
+    public AudioSource Play(AudioClip ac, bool loop = false, bool uniq = false, float volumn = 0.5f)
     {
         if (EnableSound == false)
         {

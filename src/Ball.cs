@@ -50,6 +50,11 @@ public class Ball : MonoBehaviour
 		Translate,
 	}
 
+	// A level's ball slot with no ball in it (empty or locked): a value outside the enums, so the
+	// Enum.GetNames counts (array sizes, save keys) stay as they are.
+	public const ItemBallType NoItemBall = (ItemBallType)(-1);
+	public const EffectBallType NoEffectBall = (EffectBallType)(-1);
+
     static public float[] EnergyEXP = { 0, 100, 300, 500, 800 };
 
     public string ModeSubTypeString

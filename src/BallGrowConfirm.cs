@@ -201,7 +201,7 @@ public class BallGrowConfirm : DialogBase
             foreach (UISprite sprite in obj.GetComponentsInChildren<UISprite>())
             {
 
-                if (Partner.BMode == Ball.BallMode.Offense)
+                if (Partner.BMode == Ball.BallMode.Item)
                 {
                     sprite.spriteName = "ball_red_rank" + PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall];
                 }
@@ -273,7 +273,7 @@ public class BallGrowConfirm : DialogBase
     /// </summary>
     private int GetBallRank()
     {
-        if (Partner.BMode == Ball.BallMode.Offense)
+        if (Partner.BMode == Ball.BallMode.Item)
         {
             return PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall];
         }
@@ -291,7 +291,7 @@ public class BallGrowConfirm : DialogBase
 
         int rank = 0;
         float power = 0;
-        if (Partner.BMode == Ball.BallMode.Offense)
+        if (Partner.BMode == Ball.BallMode.Item)
         {
             rank = PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall];
             power = PlayerInfo.Instance.ItemBallPowers[(int)Partner.ItemBall];
@@ -367,7 +367,7 @@ public class BallGrowConfirm : DialogBase
                 DescRootFinal.SetActive(false);
                 UISliderPowerProg.gameObject.SetActive(true);
 
-                if (Partner.BMode == Ball.BallMode.Offense)
+                if (Partner.BMode == Ball.BallMode.Item)
                 {
                     UILabelCurt.text = StringHelper.ParseKeyString(Localization.instance.Get("Ball_PowerDesc_" + Partner.BallKey), ((int)PartnerDB.GetBallItemPowerResult(Partner.BallKey, (int)power)).ToString());
                     UILabelNext.text = ((int)PartnerDB.GetBallItemPowerResult(Partner.BallKey, (int)power + 1)).ToString();
@@ -534,7 +534,7 @@ public class BallGrowConfirm : DialogBase
         int rank = 0;
         float power = 0;
 
-        if (Partner.BMode == Ball.BallMode.Offense)
+        if (Partner.BMode == Ball.BallMode.Item)
         {
             rank = PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall];
             power = PlayerInfo.Instance.ItemBallPowers[(int)Partner.ItemBall];
@@ -599,7 +599,7 @@ public class BallGrowConfirm : DialogBase
         // XP beyond the rank cap is lost; power never passes the cap.
         power = Mathf.Min(PartnerCfg.Inst.BallBoostToPower[rank - 1], power);
 
-        if (Partner.BMode == Ball.BallMode.Offense)
+        if (Partner.BMode == Ball.BallMode.Item)
         {
             PlayerInfo.Instance.SetItemBallPower(Partner.ItemBall, power);
         }
@@ -640,7 +640,7 @@ public class BallGrowConfirm : DialogBase
             return false;
 
         int rank = 0;
-        if (Partner.BMode == Ball.BallMode.Offense)
+        if (Partner.BMode == Ball.BallMode.Item)
         {
             rank = PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall];
             PlayerInfo.Instance.SetItemBallRank(Partner.ItemBall, PlayerInfo.Instance.ItemBallRanks[(int)Partner.ItemBall] + 1);

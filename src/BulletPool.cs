@@ -128,7 +128,7 @@ public class BulletPool : MonoBehaviour
 	// -----------------------------
 	// 分配一个子弹
 	// -----------------------------
-	public GameObject Alloc(GameObject prefab_blt, GameObject prefab_effect, int blt_level, int effect_level)
+	public GameObject Alloc(GameObject prefab_blt, GameObject prefab_effect, int blt_level = 1, int effect_level = 1)
 	{
 		string path = prefab_blt.name;
 		if (prefab_effect != null)

@@ -42,7 +42,7 @@ public class CameraHandle : MonoBehaviour
     /// idx must be within TweenShocks. Reset before Play restarts a shake already running from its
     /// beginning.
     /// </summary>
-    public void Shock(int idx, float delay)
+    public void Shock(int idx, float delay = 0f)
     {
         TweenShocks[idx].enabled = true;
         TweenShocks[idx].delay = delay;

@@ -444,14 +444,14 @@ public class Common : MonoBehaviour
 		Mask.Build( Vector3.zero, Vector3.zero, clr, alpha, false, msg );
 	}
 
-  public void EnableMask( Vector3 pos, Vector2 sz, Color clr, float alpha, bool show_dir, string msg )
+  public void EnableMask( Vector3 pos, Vector2 sz, Color clr, float alpha, bool show_dir = true, string msg = null )
   {
     m_mask_counter++;
     Mask.gameObject.SetActive( true );
     Mask.Build( pos, sz, clr, alpha, show_dir, msg );
   }
 
-  public void EnableMask( UIButton btn, Color clr, float alpha, string msg )
+  public void EnableMask( UIButton btn, Color clr, float alpha, string msg = null )
   {
     m_mask_counter++;
     Mask.gameObject.SetActive( true );

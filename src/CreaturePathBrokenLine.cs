@@ -10,7 +10,7 @@ public class CreaturePathBrokenLine : CreaturePath
 	//==========================================================================
 	public int		BrokenWidth	= 640;
 	/// <summary>
-	/// Passed straight to Mathf.Tan, which takes radians, so 30 here is 30 radians, not degrees.
+	/// In degrees; NextPosition turns it into radians for Mathf.Tan.
 	/// </summary>
 	public float	BrokenAngle	= 30;
 	//--------------------------------------------------------------------------
@@ -77,7 +77,7 @@ public class CreaturePathBrokenLine : CreaturePath
 
 		m_cur_target.y = transform.localPosition.y;
 		// Drop per leg grows with the horizontal distance covered, e.g. from x = 0 with width 640
-		// the drop is 320 * Tan(30 rad).
-		m_cur_target.y -= (Mathf.Abs(transform.localPosition.x) + BrokenWidth / 2) * Mathf.Tan(BrokenAngle);
+		// the drop is 320 * Tan(30 degrees), about 185.
+		m_cur_target.y -= (Mathf.Abs(transform.localPosition.x) + BrokenWidth / 2) * Mathf.Tan(BrokenAngle * Mathf.Deg2Rad);
 	}
 }

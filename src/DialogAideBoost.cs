@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Framework;
-using Prefabs;
 
 /// <summary>
 /// Browses helper cards for one vehicle at a time and unlocks or upgrades the centred card. Create

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 
-using Prefabs;
-using Framework;
 
 /// <summary>
 /// Spin wheel with four helper heads. The bottom pays x1, left and right x2 and top x10, all

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Framework;
 
 public class DialogAideGainHead : MonoBehaviour
 {

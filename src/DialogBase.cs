@@ -67,7 +67,7 @@ public class DialogBase : MonoBehaviour
 		}
 	}
 	
-	public virtual void Enter(float delay)
+	public virtual void Enter(float delay = 0f)
 	{
 		m_is_doing_enter = true;
 		

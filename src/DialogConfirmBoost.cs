@@ -7,7 +7,7 @@ public class DialogConfirmBoost : DialogBase
     public UILabel[] UILabelPrev, UILabelNext;
     public UIButtonMessage UIBtnMsgYes;
 
-    public void Create(string title, string[] str_prev, string[] str_next, float delay)
+    public void Create(string title, string[] str_prev, string[] str_next, float delay = 0f)
     {
         UIBtnMsgYes.target = gameObject;
         UIBtnMsgYes.functionName = "OnClickYes";

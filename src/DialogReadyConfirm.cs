@@ -416,7 +416,7 @@ public class DialogReadyConfirm : DialogBase
 			// load itemballs
 			foreach( var ball in PlayerInfo.Instance.CurLevel.ItemBalls )
 			{
-				if( ball != Ball.ItemBallType.Lock )
+				if( ball != Ball.NoItemBall )
 				{
 					itList.Add( ball );
 				}
@@ -425,7 +425,7 @@ public class DialogReadyConfirm : DialogBase
 			// load efballs
 			foreach( var ball in PlayerInfo.Instance.CurLevel.EffectBalls )
 			{
-				if( ball != Ball.EffectBallType.Lock )
+				if( ball != Ball.NoEffectBall )
 				{
 					efList.Add( ball );
 				}

@@ -47,7 +47,7 @@ public class DialogStrLeak : DialogBase
 	{
 		// Success adds 100 stamina, takes the refill cost from CP and counts the refill; otherwise
 		// the CP hint is shown. The dialog closes either way.
-		if(PlayerInfo.Instance.CP >= VehicleDB.VehicleLifeRevExpend)
+		if(PlayerInfo.Instance.CP >= LocalDataProvoider.GetStrFillSpend())
 		{
 			PlayerInfo.Instance.RemainStr += 100;
 			PlayerInfo.Instance.CP		-= LocalDataProvoider.GetStrFillSpend();

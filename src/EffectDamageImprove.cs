@@ -17,7 +17,7 @@ public class EffectDamageImprove : Effect
 
         // Instant effects write a named multiplier that stays after Inactive; timed ones add an
         // anonymous handle that Inactive removes.
-        if (Exist == DurationType.Instant)
+        if (Exist == ExistMode.Once)
         {
             target.AttribModifierReduceDamageBias.SetMul(ModifierKey, 1f + ImproveRate);
         }
@@ -36,7 +36,7 @@ public class EffectDamageImprove : Effect
 
     public override void Inactive()
     {
-        if (Caster != null)
+        if (Target != null)
         {
             Target.AttribModifierReduceDamageBias.Remove(m_handle);
         }

@@ -39,12 +39,11 @@ public class EffectHealthRangeDead : Effect
 
     public override void Inactive()
     {
-        base.Inactive();
-
         if (Target != null)
         {
             Target.OnDead -= OnDead;
         }
+        base.Inactive();
     }
 
     void OnDead(Creature crt)
@@ -61,9 +60,8 @@ public class EffectHealthRangeDead : Effect
         foreach(GameObject obj in list)
         {
             Creature obj_crt = obj.GetComponent<Creature>();
-            // The probability is checked against the dead creature's InfectionEffect, so each ally
-            // in range rolls separately with the same chance.
-            if (!CheckProbability(crt.InfectionEffect))
+            // Each ally in range rolls against its own InfectionEffect.
+            if (!CheckProbability(obj_crt.InfectionEffect))
             {
                 continue;
             }

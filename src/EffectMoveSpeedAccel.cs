@@ -45,9 +45,9 @@ public class EffectMoveSpeedAccel : Effect
 
         if(m_handle != null)
         {
-            Target.AttribModifierCastSpeedBias.RemoveMul(m_handle);
             m_handle = string.Empty;
         }
+        base.Inactive();
     }
 
     public override void EffectUpdate()

@@ -74,7 +74,7 @@ public class EffectShootBullet : Effect
             return false;
         }
 
-        return (AllowEmptyTarget && Target == null) || Vector3.Distance(crt_caster.transform.localPosition, crt_target.transform.localPosition) < TargetDistance;
+        return (AllowEmptyTarget && crt_target == null) || Vector3.Distance(crt_caster.transform.localPosition, crt_target.transform.localPosition) < TargetDistance;
     }
 
     public override void Active(Creature caster, Creature target)

@@ -81,8 +81,8 @@ public class EffectTranslate : Effect
 
 		m_ts_zoom_out = Target.gameObject.AddComponent<TweenScale>();
 		m_ts_zoom_out.duration = m_prefab_ts_zoom_out.duration;
-		m_ts_zoom_out.from = m_ts_zoom_out.to;
-		m_ts_zoom_out.to = m_ts_zoom_out.from;
+		m_ts_zoom_out.from = Target.transform.localScale;
+		m_ts_zoom_out.to = m_prefab_ts_zoom_out.to;
 		m_ts_zoom_out.style = m_prefab_ts_zoom_out.style;
 		m_ts_zoom_out.animationCurve = m_prefab_ts_zoom_out.animationCurve;
 		m_ts_zoom_out.onFinished = OnZoomoutFinish;

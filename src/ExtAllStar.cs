@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using WorldDB;
 
 /// <summary>
 /// Progress bar for kills made while item balls are active, one counter per ball type the player
@@ -28,7 +27,7 @@ public class ExtAllStar : ExtBase
   {
     // Seeds a zero count for every equipped ball type so the Infos lookups in OnKillCreature find
     // a key for each of them.
-    for (int i = 0; i < PlayerInfo.Instance.CurItemBalls.Length; ++i)
+    for (int i = 0; i < PlayerInfo.Instance.CurItemBalls.Count; ++i)
     {
       m_infos[PlayerInfo.Instance.CurItemBalls[i]] = 0 ;
     }
@@ -43,7 +42,7 @@ public class ExtAllStar : ExtBase
     int counter = 0 ;
     // Slot index follows CurItemBalls order, so the three sprite arrays must have at least as many
     // entries as there are equipped balls.
-    for (int i = 0; i < PlayerInfo.Instance.CurItemBalls.Length; ++i)
+    for (int i = 0; i < PlayerInfo.Instance.CurItemBalls.Count; ++i)
     {
       Ball.ItemBallType ibt = PlayerInfo.Instance.CurItemBalls[i] ;
 
@@ -87,7 +86,7 @@ public class ExtAllStar : ExtBase
       {
         Ball ball = Vehicle.Instance.ActiveBalls[i] ;
 
-        if (ball.Mode == Ball.ModeType.Item)
+        if (ball.Mode == Ball.BallMode.Item)
         {
           if (m_infos.ContainsKey((Ball.ItemBallType)ball.ModeSubType))
           {
@@ -99,7 +98,7 @@ public class ExtAllStar : ExtBase
           }
 
           int counter0 = 0 ;
-          for (int j = 0; j < PlayerInfo.Instance.CurItemBalls.Length; ++j)
+          for (int j = 0; j < PlayerInfo.Instance.CurItemBalls.Count; ++j)
           {
             Ball.ItemBallType ibt = PlayerInfo.Instance.CurItemBalls[j] ;
 

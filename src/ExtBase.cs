@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using WorldDB ;
 
 /// <summary>
 /// Base for every bonus objective; Create must run before Ext is read, since Ext stays null until

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Counts arrivals reported by AI_Angrier, and counts only those whose creature is in camp 2.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Met only while current HP equals remaining HP.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Counts loot items of type Morale as they fly.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Always counts as met.

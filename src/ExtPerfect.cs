@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Once HP drops below CurHP, m_perfect stays false for the rest of the level, even after healing.

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using WorldDB ;
 
 /// <summary>
 /// Met when enough SpawnDoor creatures die within any SumProid-second window.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Mirrors the kill count held by CtlQuickKill against the Param1 goal.

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Time limit in seconds is Param0, with 2 seconds of grace.

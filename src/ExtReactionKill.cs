@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Counts kills the player makes with bullets from PrefabBulletFight, matched by instance name.

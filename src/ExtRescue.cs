@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using WorldDB ;
 
 /// <summary>
 /// Rescue progress is taken from FightGenerator, both through events and by polling.

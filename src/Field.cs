@@ -269,7 +269,7 @@ public class Field : MonoBehaviour
 		OnlyMonster = 1 << 2,
 	}
 	
-	public List<GameObject> OverlapCreature(int camp_mask, Vector3 orig, float radius, int mask_flag)
+	public List<GameObject> OverlapCreature(int camp_mask, Vector3 orig, float radius, int mask_flag = 0)
 	{
 		List<GameObject> objs = new List<GameObject>();
 		// Converts the radius from local units to world units through the UI root's scale before

@@ -26,7 +26,7 @@ public class FlyEnergyPool : MonoBehaviour
 	/// An idle member is reused only if it has the same FlyType, because Blood and other kinds use
 	/// different prefabs.
 	/// </summary>
-	public FlyEnergy Alloc(Vector3 pos, FlyEnergy.FlyType ft, float param, int param_int)
+	public FlyEnergy Alloc(Vector3 pos, FlyEnergy.FlyType ft, float param, int param_int = -1)
 	{
 		foreach (FlyEnergy current in this.m_members.Values)
 		{

@@ -190,9 +190,6 @@ public class ItemCity : MonoBehaviour
 		{
 			Common.CreateObject(PrefabClearFX, this.gameObject);	
 		}
-		// OnClearFinish is also called right away here, so the state change and mask release
-		// happen now and again when the tween ends.
-		OnClearFinish(null);
 	}
 	
 	private void OnParentEnter(DialogBase dlg)

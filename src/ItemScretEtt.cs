@@ -91,7 +91,7 @@ public class ItemScretEtt : MonoBehaviour
             GameObject go_dlg = Common.CreateObject(PrefabDialog, GUILayerAnchor.Instance.gameObject);
             // The dialog key is built from VehicleKey, so each secret vehicle needs its own
             // "Secret_<VehicleKey>_01" dialog entry.
-            go_dlg.GetComponent<UI_HeroDialog>().Build("Secret_" + VehicleKey + "_01", DialogBase.HeroModeEnum.Mode_NPC);
+            go_dlg.GetComponent<UI_HeroDialog>().Build("Secret_" + VehicleKey + "_01", 1);
             go_dlg.GetComponent<UI_HeroDialog>().OnOver += OnDialogOver;
 
             // 记录已触发过对话

@@ -55,9 +55,8 @@ public class LevelMan : MonoBehaviour
         if (PlayerInfo.Instance.FootStepCity == dlg_city.Info)
         {
             int index = dlg_city.Info.Levels.IndexOf(PlayerInfo.Instance.FootStepLevel);
-            // This multiplies the current x scale, so repeated Refresh calls flip relative to the
-            // last facing rather than setting it outright.
-            UITextureHero.transform.localScale = new Vector3(m_dirs[index + 1] * UITextureHero.transform.localScale.x,
+            // The facing's sign comes from m_dirs, set outright on the scale's size.
+            UITextureHero.transform.localScale = new Vector3(m_dirs[index + 1] * Mathf.Abs(UITextureHero.transform.localScale.x),
                 UITextureHero.transform.localScale.y, UITextureHero.transform.localScale.z);
             // A null target places the icon at the footstep anchor at once, with no tween.
             Move(PlayerInfo.Instance.FootStepLevel, null);

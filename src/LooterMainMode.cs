@@ -316,7 +316,6 @@ public class LooterMainMode : MonoBehaviour {
                             // drops appear only then.
                             if (grade == 0 || !looter.OnlyFirstDown)
                             {
-                                for (int d = 0; d < looter.LootCount; d++)
                                 {
                                     var obj = Common.CreateObject(pf_ball, CameraHandle.Instance.gameObject, crt.transform.localPosition);
                                     var item = obj.GetComponent<LootItem>();
@@ -331,7 +330,6 @@ public class LooterMainMode : MonoBehaviour {
                             int grade = PlayerInfo.Instance.GetLevelClearMask(PlayerInfo.Instance.CurCity.Key, PlayerInfo.Instance.CurLevel.Key);
                             if (grade == 0 || !looter.OnlyFirstDown)
                             {
-                                for (int d = 0; d < looter.LootCount; d++)
                                 {
                                     var obj = Common.CreateObject(PrefabLootMagicKey, CameraHandle.Instance.gameObject, crt.transform.localPosition);
                                     var item = obj.GetComponent<LootItem>();

@@ -232,7 +232,7 @@ public class MissionManager : MonoBehaviour {
 		foreach(KeyValuePair<string, PlayerInfo.UnlockHeroInfo> hero in PlayerInfo.Instance.UnlockHeroInfos)
 		{
 			PartnerDB.Partner partner = PartnerDB.Instance.FindPartnerByBall(hero.Key);
-			if(partner.BMode == Ball.BallMode.Line)
+			if(partner.BMode == Ball.BallMode.Item)
 			{
 				gen_hero_key_list.Add(partner.BallKey);
 			}

@@ -1227,7 +1227,7 @@ public class PlayerInfo
 
         foreach (WorldDB.CityInfo ci in WorldDB.Instance.Cities)
         {
-            if (ci.Mode == WorldDB.CityMode.Common && GetLevelClearInfo(ci.Key, "Boss") != null)
+            if (ci.Mode == WorldDB.CityMode.Main && GetLevelClearInfo(ci.Key, "Boss") != null)
             {
                 lvl_prog = WorldDB.Instance.FindLevelByKey(ci, "Boss");
             }
@@ -2383,7 +2383,7 @@ public class PlayerInfo
             des = GetCryptKey();
         CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Read);
         byte[] bs = new byte[(int)datas.Length];
-        cs.Read(bs, 0, datas.Length);
+        for (int n = 0, r; n < bs.Length && (r = cs.Read(bs, n, bs.Length - n)) > 0; n += r) { }
         string str = System.Text.Encoding.UTF8.GetString(bs);
         cs.Close();
         ms.Close();

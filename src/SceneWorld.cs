@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UMGameAnalyticsLibForAndroid;
 using System;
 
 /// <summary>
@@ -439,9 +438,7 @@ public class SceneWorld : MonoBehaviour
         float off = 0;
         if (m_curt_obj_content != null)
         {
-            // This guard checks for DialogAchieveList, not DialogEnd, so a second call while the
-            // ending is shown creates another ending dialog.
-            if (m_curt_obj_content.GetComponent<DialogAchieveList>() != null)
+            if (m_curt_obj_content.GetComponent<DialogEnd>() != null)
             {
                 return;
             }

@@ -324,7 +324,7 @@ public class SpawnBatch : MonoBehaviour {
 		case SpawnMode.RandomOnce:
 		case SpawnMode.TimeOnce:
 			for(int i = 0; i < m_nodes.Count; i++) {
-				if(m_nodes[i].PPT.CurState != Puppet.State.Normal)
+				if(m_nodes[i].PPT.CurState != Puppet.State.Frozen)
 					continue;
 				m_nodes[i].PPT.Spawn();
 			}
@@ -339,7 +339,7 @@ public class SpawnBatch : MonoBehaviour {
 			//spawn
 			for(int j = 0; j < m_nodes.Count; j++) {
 				Puppet ppt = m_nodes[j].PPT;
-				if(ppt.CurState != Puppet.State.Normal)
+				if(ppt.CurState != Puppet.State.Frozen)
 					continue;
 				// Ordered modes scroll puppets down, and each spawns once it crosses the batch
 				// origin.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using WorldDB ;
 using System.Collections.Generic;
 
 /// <summary>

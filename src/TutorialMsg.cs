@@ -27,7 +27,7 @@ public class TutorialMsg : MonoBehaviour {
             Creature[] crts = CameraHandle.Instance.GetComponentsInChildren<Creature>();
             foreach (Creature crt in crts)
             {
-                if (crt.CurState != Creature.State.Dead && crt.Camp == Creature.OwnerCamp.Enemy)
+                if (crt.CurState != Creature.State.Dead && crt.Camp == 0)
                 {
                     is_all_dead = false;
                     break;

@@ -36,7 +36,7 @@ public class Tutorial_SwapBall : TutorialBase
 			DialogReadyConfirm drc = dlg as DialogReadyConfirm;
 			foreach(ReadyBall b in drc.Balls)
 			{
-				if(b.BMode == Ball.Mode.Single)
+				if(b.BMode == Ball.BallMode.Item)
 				{
 					Common.Instance.EnableMask(CameraHandle.Instance.transform.InverseTransformPoint(b.transform.position), new Vector2(100, 100), Color.black, 0.5f);
 					m_obj_msg_box = Common.Instance.MsgBox(Localization.instance.Get("Tutorial_SwapBall"), float.MaxValue);
@@ -62,7 +62,7 @@ public class Tutorial_SwapBall : TutorialBase
 		for(int i = 0; i < dlg.Balls.Count; i++)
 		{
 			ReadyBall b = dlg.Balls[i];
-			if(b.BMode == Ball.Mode.Single)
+			if(b.BMode == Ball.BallMode.Item)
 			{
 				// Skips the first two Single balls and spotlights the third; with fewer than
 				// three, no second mask is raised and OnSwitchBall is never hooked.

@@ -36,7 +36,7 @@ public class Tutorial_SwitchBall : TutorialBase
 			DialogReadyConfirm drc = dlg as DialogReadyConfirm;
 			foreach(ReadyBall b in drc.Balls)
 			{
-				if(b.BMode == Ball.Mode.Single)
+				if(b.BMode == Ball.BallMode.Item)
 				{
 					Common.Instance.EnableMask(CameraHandle.Instance.transform.InverseTransformPoint(b.transform.position), new Vector2(100, 100), Color.black, 0.5f);
 					m_obj_msg_box = Common.Instance.MsgBox(Localization.instance.Get("Tutorial_SwitchBall"), float.MaxValue);
@@ -60,7 +60,7 @@ public class Tutorial_SwitchBall : TutorialBase
 		
 		foreach(ReadyBall b in dlg.WaiterBalls)
 		{
-			if(b.BMode == Ball.Mode.Single)
+			if(b.BMode == Ball.BallMode.Item)
 			{
 				Common.Instance.EnableMask(CameraHandle.Instance.transform.InverseTransformPoint(b.transform.position), new Vector2(100, 100), Color.black, 0.5f);
 				DialogReadyConfirm.OnStaticSwitchBall += OnSwitchBall;

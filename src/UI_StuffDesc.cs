@@ -218,7 +218,7 @@ public class UI_StuffDesc : DialogBase {
 			WorldDB.LevelInfo found_level_lock_min = null;
 			for (int i = 0; i < WorldDB.Instance.Cities.Count; i ++) {
 				WorldDB.CityInfo ci = WorldDB.Instance.Cities[i];
-				if (ci.Mode != WorldDB.CityMode.Normal)
+				if (ci.Mode != WorldDB.CityMode.Main)
 					continue;
 
 				for (int j = 0; j < ci.Levels.Count; j ++) {

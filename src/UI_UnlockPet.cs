@@ -113,13 +113,11 @@ public class UI_UnlockPet : DialogBase {
 	void OnClickUnlock () {
 
 		if (PlayerInfo.Instance.CP >= LocalDataProvoider.PetUnlockExpCP) {
-			// A short balance opens the "KEY" store, though CP is the currency checked and
-			// charged.
 			PlayerInfo.Instance.PetUnlock = true;
 			PlayerInfo.Instance.CP -= LocalDataProvoider.PetUnlockExpCP;
 		}
 		else {
-			SceneWorld.Instance.ShowStore ("KEY");
+			SceneWorld.Instance.ShowStore ("CP");
 		}
 		Refresh ();
 	}

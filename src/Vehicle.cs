@@ -478,9 +478,7 @@ public class Vehicle : MonoBehaviour
                     foreach (Aide a in Aides) { a.AttachGun.Crit = bi.Param/100f; }
                     break;
                 case VehicleDB.BoostType.ReactionCrit:
-                    // This also changes the prefab. The Update combat path then overwrites Crit on
-                    // the allocated bullet from AMCombatCrit.
-                    PrefabBulletFight.GetComponent<EffectDirectDamage>().Crit += bi.Param/100f;
+                    AMCombatCrit.SetAdd("VehicleBuff", bi.Param/100f);
                     break;
                 case VehicleDB.BoostType.ReactionFreq:
                     // For example, an interval of 2 s with Param 25 becomes 1.5 s. A Param of 100
@@ -685,7 +683,7 @@ public class Vehicle : MonoBehaviour
                         m_fight_detect_counter = 0f;
                         // The mask picks every camp except this creature's own. Blockers and spawn
                         // doors are skipped, and one remaining hit is enough to attack.
-                        List<GameObject> objs = Field.Instance.OverlapCreature(~(1 << GetComponent<Creature>().Camp), transform.localPosition, FightRange, Effect.RangeUsage.ForOffense);
+                        List<GameObject> objs = Field.Instance.OverlapCreature(~(1 << GetComponent<Creature>().Camp), transform.localPosition, FightRange, (int)Field.OverlapFlag.IgnoreSweet);
                         foreach (GameObject go in objs)
                         {
                             if (go.tag == "SceneBlocker" || go.tag == "SpawnDoor")

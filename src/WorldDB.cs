@@ -486,7 +486,7 @@ public class WorldDB : MonoBehaviour
 
                 foreach (Ball.ItemBallType itemBall in level.ItemBalls)
                 {
-                    if (itemBall == Ball.ItemBallType.None)
+                    if (itemBall == Ball.NoItemBall)
                     {
                         continue;
                     }
@@ -496,7 +496,7 @@ public class WorldDB : MonoBehaviour
 
                 foreach (Ball.EffectBallType effectBall in level.EffectBalls)
                 {
-                    if (effectBall == Ball.EffectBallType.None)
+                    if (effectBall == Ball.NoEffectBall)
                     {
                         continue;
                     }
@@ -638,7 +638,7 @@ public class WorldDB : MonoBehaviour
         {
             get
             {
-                return ItemBalls[0] == Ball.ItemBallType.None && ItemBalls[1] == Ball.ItemBallType.None && ItemBalls[2] == Ball.ItemBallType.None;
+                return ItemBalls[0] == Ball.NoItemBall && ItemBalls[1] == Ball.NoItemBall && ItemBalls[2] == Ball.NoItemBall;
             }
         }
 

@@ -1,0 +1,133 @@
+// Replaces the NGUI 2.x UI kit: UICamera, the event system that turns touches into OnPress/OnClick/OnDrag messages.
+// The player has no screen to touch: it delivers taps and drags on a named object through Tap and Drag.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public enum ClickNotification
+	{
+		None,
+		Always,
+		BasedOnDelta,
+	}
+
+	/// <summary>
+	/// One touch (or the mouse) as the event handlers see it.
+	/// </summary>
+	public class MouseOrTouch
+	{
+		/// <summary>
+		/// Whether releasing the touch sends OnClick: always, never, or only if it has not moved far (a
+		/// handler that drags sets BasedOnDelta).
+		/// </summary>
+		public ClickNotification clickNotification = ClickNotification.Always;
+
+		internal Vector2 delta;
+		internal Vector2 totalDelta;
+		internal GameObject pressed;
+	}
+
+	/// <summary>
+	/// The camera that sent the current event.
+	/// </summary>
+	public static Camera currentCamera = null;
+
+	/// <summary>
+	/// The touch of the current event.
+	/// </summary>
+	public static MouseOrTouch currentTouch = null;
+
+	// A touch that has moved less than this (in pixels) still counts as a click when BasedOnDelta.
+	const float TouchClickThreshold = 40f;
+
+	static readonly List<UICamera> mList = new List<UICamera>();
+
+	void Awake()
+	{
+		if (!mList.Contains(this)) mList.Add(this);
+	}
+
+	void OnDestroy()
+	{
+		mList.Remove(this);
+	}
+
+	/// <summary>
+	/// A tap on the object, as a touch: OnPress(true), OnPress(false), then OnClick.
+	/// </summary>
+	public static void Tap(GameObject go)
+	{
+		if (go == null) return;
+		MouseOrTouch touch = Begin(go);
+		Notify(go, "OnPress", true);
+		End(touch);
+	}
+
+	/// <summary>
+	/// A drag that starts on the object: OnPress(true), OnDrag(delta), OnPress(false). Unless a handler asks
+	/// for a click based on the movement and the movement is short, no click follows.
+	/// </summary>
+	public static void Drag(GameObject go, Vector2 delta)
+	{
+		if (go == null) return;
+		MouseOrTouch touch = Begin(go);
+		Notify(go, "OnPress", true);
+		touch.delta = delta;
+		touch.totalDelta += delta;
+		// A drag is not a click unless a handler says otherwise.
+		touch.clickNotification = ClickNotification.None;
+		Notify(go, "OnDrag", delta);
+		End(touch);
+	}
+
+	static MouseOrTouch Begin(GameObject go)
+	{
+		currentCamera = FindCamera();
+		MouseOrTouch touch = new MouseOrTouch();
+		touch.pressed = go;
+		currentTouch = touch;
+		return touch;
+	}
+
+	static void End(MouseOrTouch touch)
+	{
+		currentTouch = touch;
+		touch.delta = Vector2.zero;
+		GameObject go = touch.pressed;
+		Notify(go, "OnPress", false);
+
+		currentTouch = touch;
+		bool click = touch.clickNotification == ClickNotification.Always ||
+			(touch.clickNotification == ClickNotification.BasedOnDelta && touch.totalDelta.magnitude < TouchClickThreshold);
+		if (click) Notify(go, "OnClick", null);
+	}
+
+	// Sends the event to the object while it is live and active.
+	static void Notify(GameObject go, string funcName, object arg)
+	{
+		if (!NGUITools.GetActive(go)) return;
+		if (arg == null) go.SendMessage(funcName, SendMessageOptions.DontRequireReceiver);
+		else go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// The camera of the latest active UICamera, else the main camera.
+	static Camera FindCamera()
+	{
+		for (int i = mList.Count - 1; i >= 0; i--)
+		{
+			UICamera uc = mList[i];
+			if (uc == null)
+			{
+				mList.RemoveAt(i);
+				continue;
+			}
+			if (uc.enabled && NGUITools.GetActive(uc.gameObject))
+			{
+				Camera cam = uc.GetComponent<Camera>();
+				if (cam != null) return cam;
+			}
+		}
+		return Camera.main;
+	}
+}

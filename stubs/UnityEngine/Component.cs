@@ -1,0 +1,82 @@
+// Stands in for the Unity 4 engine: Component, Behaviour, MonoBehaviour.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+  public class Component : Object
+  {
+    internal GameObject m_go;
+    // lifecycle state kept by the engine
+    internal bool m_awoken;
+    internal bool m_enabled_state;   // OnEnable sent, OnDisable not yet
+    internal bool m_started;
+    internal bool m_start_queued;
+
+    public Component()
+    {
+      m_go = Engine.s_constructing;
+    }
+
+    public override string name
+    {
+      get { return m_go != null ? m_go.name : m_name; }
+      set { if (m_go != null) m_go.name = value; else m_name = value; }
+    }
+
+    public GameObject gameObject { get { return m_go; } }
+    public Transform transform { get { return m_go != null ? m_go.m_transform : null; } }
+
+    public string tag
+    {
+      get { return m_go.tag; }
+      set { m_go.tag = value; }
+    }
+
+    public Camera camera { get { return m_go.GetComponent<Camera>(); } }
+
+    public T GetComponent<T>() { return m_go.GetComponent<T>(); }
+    public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
+    public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
+    public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
+    public Component[] GetComponentsInChildren(Type t) { return m_go.GetComponentsInChildren(t); }
+
+    public void SendMessage(string methodName, SendMessageOptions options)
+    {
+      m_go.SendMessage(methodName, options);
+    }
+
+    public void SendMessage(string methodName, object value, SendMessageOptions options)
+    {
+      m_go.SendMessage(methodName, value, options);
+    }
+
+    internal void SendMessage(string methodName) { m_go.SendMessage(methodName); }
+    internal void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
+
+    // Whether this component counts as enabled (Behaviours and Colliders can be switched off).
+    internal virtual bool IsEnabledFlag { get { return true; } }
+  }
+
+  public class Behaviour : Component
+  {
+    [SerializeField] internal bool m_enabled = true;
+
+    public bool enabled
+    {
+      get { return m_enabled; }
+      set
+      {
+        if (m_enabled == value) return;
+        m_enabled = value;
+        if (m_go != null) Engine.RefreshComponent(this);
+      }
+    }
+
+    internal override bool IsEnabledFlag { get { return m_enabled; } }
+  }
+
+  public class MonoBehaviour : Behaviour
+  {
+  }
+}

@@ -1,0 +1,42 @@
+// Starts the game as the player does (scene builders, Resources loader, frames) on a fresh save folder.
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+  public static class Boot
+  {
+    /// <summary>Points the save at a new empty folder and returns it.</summary>
+    public static string NewSave()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+      return dir;
+    }
+
+    /// <summary>A fresh engine; loads the Start scene and runs its first frames.</summary>
+    public static void Start()
+    {
+      Host.Reset();
+      PrefabLoader.Clear();
+      PlayerInfo.Instance = null;
+      Scenes.Register();
+      Application.LoadLevel("Start");
+      Program.RunFrames(10);
+    }
+
+    public static void Run(params string[] commands)
+    {
+      foreach (string c in commands)
+        Assert.True(Program.Command(c), c);
+    }
+
+    public static GameObject Find(string name) { return View.Find(name); }
+  }
+}
