@@ -224,7 +224,7 @@ namespace Player
     }
   }
 
-  /// <summary>Blank engine assets (made through reflection: the engine gives them no public constructor).</summary>
+  /// <summary>Blank engine assets (the engine gives them no public constructor of note).</summary>
   public static class Assets
   {
     public static UnityEngine.Object MakeBlank(Type t, string name)
@@ -243,12 +243,13 @@ namespace Player
       }
     }
 
+    /// <summary>A TextAsset holding the text: the engine keeps it in a non-public field, set here by
+    /// reflection (its API gives TextAsset no public member).</summary>
     public static TextAsset MakeTextAsset(string name, string text)
     {
       TextAsset ta = (TextAsset)MakeBlank(typeof(TextAsset), name);
       if (ta == null)
         return null;
-      // the engine keeps the text in a non-public field; any string field will do
       for (Type c = typeof(TextAsset); c != null && c != typeof(object); c = c.BaseType)
       {
         foreach (FieldInfo f in c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
