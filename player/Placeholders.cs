@@ -27,6 +27,8 @@ namespace Player
       bool game = comp is MonoBehaviour;
       foreach (FieldInfo f in UnityFields.Get(type))
       {
+        if (s_keep_null.Contains(new KeyValuePair<Component, string>(comp, f.Name)))
+          continue;
         // references get placeholders only for the game's own fields; NGUI's and the engine's stay
         // as their defaults (null means "this object" or "none" to them)
         bool refs = game && !IsNguiType(f.DeclaringType) && !UnityFields.IsEngineType(f.DeclaringType);
@@ -35,6 +37,14 @@ namespace Player
         if (!ReferenceEquals(nv, v))
           f.SetValue(comp, nv);
       }
+    }
+
+    static readonly HashSet<KeyValuePair<Component, string>> s_keep_null = new HashSet<KeyValuePair<Component, string>>();
+
+    /// <summary>The data set this field to null on purpose (Unity's "None"): Fill leaves it null.</summary>
+    public static void KeepNull(Component comp, string field)
+    {
+      s_keep_null.Add(new KeyValuePair<Component, string>(comp, field));
     }
 
     /// <summary>Fill for every component on the object and its children (builders' hand-made objects).</summary>

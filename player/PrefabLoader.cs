@@ -275,6 +275,8 @@ namespace Player
           if (f != null)
           {
             f.SetValue(c, p.Value.ToObject(f.FieldType, m_ser));
+            if (p.Value.Type == JTokenType.Null)
+              Placeholders.KeepNull(c, f.Name);   // an explicit null is Unity's "None": no placeholder
             continue;
           }
           PropertyInfo pi = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);

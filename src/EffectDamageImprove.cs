@@ -36,7 +36,7 @@ public class EffectDamageImprove : Effect
 
     public override void Inactive()
     {
-        if (Target != null)
+        if (Target != null && m_handle != null)
         {
             Target.AttribModifierReduceDamageBias.Remove(m_handle);
         }

@@ -327,6 +327,8 @@ public class MissionManager : MonoBehaviour {
 		if(ms.Cate == "Day" && mi != null && mi.IsTake)
 		{
 			// 每日任务清理，会住在第二天刷新
+			Destroy(m_mbs[k]);
+			m_mbs.Remove(k);
 			PlayerInfo.Instance.DelMission(k);
 		}
 			

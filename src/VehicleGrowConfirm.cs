@@ -97,7 +97,7 @@ public class VehicleGrowConfirm : DialogBase
 		
 		foreach(var unit in UIStuffPower)
 		{
-			unit.Create(VehicleDB.StuffKey, 1);
+			unit.Create(VehicleDB.StuffKey + "_0", 1);
 		}
 		for(int i = 0; i < UIBtnMsgStuffPower.Length; ++i)
 		{

@@ -38,6 +38,8 @@ namespace UnityEngine
         Engine.RunPhase("Update");
         AudioSource.TickAll(dt);
         Engine.RunPhase("LateUpdate");
+        // as in Unity, an object made this frame has had Start before its first trigger message
+        Engine.RunStarts();
         Physics.Step();
         Engine.EndOfFrameDestroy();
         Engine.LoadPendingLevel();
