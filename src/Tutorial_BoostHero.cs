@@ -23,6 +23,9 @@ public class Tutorial_BoostHero : TutorialBase
     void OnDestroy()
     {
         PlayerInfo.OnHeroBoostUnlock -= new PlayerInfo.DgtHeroBoostUnlock( OnBoostUnlock );
+        DialogBase.OnStaticEnter -= OnDialogGrowEnter;
+        DialogBase.OnStaticEnter -= OnDialogGrowConfirmEnter;
+        PlayerInfo.OnBallPower -= OnBallPower;
     }
 
     // Update is called once per frame

@@ -65,8 +65,9 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A drag that starts on the object: OnPress(true), OnDrag(delta), OnPress(false). Unless a handler asks
-	/// for a click based on the movement and the movement is short, no click follows.
+	/// A drag that starts on the object: OnPress(true), OnDrag(delta), OnDrop(the dragged object) to the object
+	/// under the end point, OnPress(false). Unless a handler asks for a click based on the movement and the
+	/// movement is short, no click follows.
 	/// </summary>
 	public static void Drag(GameObject go, Vector2 delta)
 	{
@@ -78,7 +79,32 @@ public class UICamera : MonoBehaviour
 		// A drag is not a click unless a handler says otherwise.
 		touch.clickNotification = ClickNotification.None;
 		Notify(go, "OnDrag", delta);
+		// Where the drag ends, the object under the touch gets OnDrop with the dragged object.
+		GameObject under = FindUnder(go.transform.position + new Vector3(delta.x, delta.y, 0f), go);
+		if (under != null) Notify(under, "OnDrop", go);
 		End(touch);
+	}
+
+	// The live, active object nearest the camera (smallest z) whose enabled collider covers the point
+	// (in x and y), other than the dragged one.
+	static GameObject FindUnder(Vector3 point, GameObject dragged)
+	{
+		GameObject best = null;
+		float bestZ = float.MaxValue;
+		foreach (GameObject go in Host.SceneObjects)
+		{
+			if (go == dragged || !NGUITools.GetActive(go)) continue;
+			Collider c = go.GetComponent<Collider>();
+			if (c == null || !c.enabled) continue;
+			Bounds b = c.WorldBounds;
+			if (point.x < b.min.x || point.x > b.max.x || point.y < b.min.y || point.y > b.max.y) continue;
+			if (b.center.z < bestZ)
+			{
+				bestZ = b.center.z;
+				best = go;
+			}
+		}
+		return best;
 	}
 
 	static MouseOrTouch Begin(GameObject go)

@@ -285,7 +285,6 @@ namespace Game.Tests
       Common.Instance.DisableMask();                          // Tutorial_BoostHero points at the button
       Boot.Run("tap UIBtnMsgHero", "wait 1");
       Assert.NotNull(Boot.Find("DialogBallGrow(Clone)"));
-      P.SetItemBallPower(Ball.ItemBallType.CurveArea, 6f);    // as the grow dialog does: the tutorial ends
 
       Assert.False(BottomColumn.Instance.RootHintMore.activeSelf);
       P.UnlockHero("LinePenetrate");
@@ -389,6 +388,8 @@ namespace Game.Tests
       ProductManager.Instance.SubmitUpdateProduct();
       ProductManager.Instance.DoBuyAction("ZM_CP_2");        // as if billing had paid: 220 gems bought
       P.GP = 99999;
+      P.IsBoostHeroUnlock = true;                             // Tutorial_BoostHero under way...
+      Boot.Run("tap UIBtnMsgHero", "wait 1");                 // ...waiting for a ball's power
       Boot.Run("tap UIBtnMsgMore", "tap UIBtnMsgOption", "wait 1", "tap UIBtnMsgReset", "wait 1", "tap UIBtnMsgReset#2", "wait 3");
       Assert.NotNull(SceneStart.Instance);
       Boot.Run("tap UIBtnMsgPlay", "wait 1");                 // a new player again: the intro

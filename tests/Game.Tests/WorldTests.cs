@@ -60,6 +60,11 @@ namespace Game.Tests
       PlayerInfo.Instance.AddLevelClearInfo(city, level, mask);
       PlayerInfo.Instance.JustClearLevel = PlayerInfo.Instance.CurLevel;
       PlayerInfo.Instance.IsJustWin = true;
+      ReturnToWorld();
+    }
+
+    static void ReturnToWorld()
+    {
       SceneWorld old = SceneWorld.Instance;
       Common.Instance.LoadSceneTranslate("World");
       Until(() => SceneWorld.Instance != null && SceneWorld.Instance != old && SceneWorld.Instance.CurContent != null);
@@ -80,26 +85,6 @@ namespace Game.Tests
       GameObject go = Boot.Find(name);
       Assert.True(go != null, name);
       return go.GetComponent<T>();
-    }
-
-    [Fact]
-    public void DevMakeSave()
-    {
-      string spec = Environment.GetEnvironmentVariable("WORLD_DEV");
-      if (spec == null) return;
-      string dir = Boot.NewSave();
-      Boot.Start();
-      Boot.Run("tap UIBtnMsgPlay", "wait 1");
-      foreach (string c in spec.Split(' ', StringSplitOptions.RemoveEmptyEntries))
-      {
-        string[] p = c.Split('/');
-        if (p[0] == "KEY") PlayerInfo.Instance.MagicKey = int.Parse(p[1]);
-        else if (p[0] == "CP") PlayerInfo.Instance.CP = int.Parse(p[1]);
-        else if (p[0] == "GP") PlayerInfo.Instance.GP = int.Parse(p[1]);
-        else Clear(p[0], p[1], p.Length > 2 ? int.Parse(p[2]) : 1);
-      }
-      PlayerInfo.Instance.CacheSave();
-      System.IO.File.WriteAllText("/tmp/w/save_path.txt", dir);
     }
 
     // ---- 1. the world map ----
@@ -187,11 +172,10 @@ namespace Game.Tests
       Boot.Run("wait 4");
       int gp = PlayerInfo.Instance.GP;
       Boot.Run("tap Mask", "wait 1");
-
       Assert.Equal(gp + LocalDataProvoider.RewardPassCity[0] * 9, PlayerInfo.Instance.GP);
       Assert.NotNull(DialogWorld.Instance);
     }
-  
+
     // ---- 4. the city star ranking ----
 
     /// <summary>A player whose Peach Garden is cleared and its pass reward taken, on its screen: the
@@ -255,7 +239,22 @@ namespace Game.Tests
       Assert.Equal(new[] { li.ItemBalls[1], li.ItemBalls[0], li.ItemBalls[2] }, PlayerInfo.Instance.CurItemBalls);
       Assert.Equal(1, PlayerPrefs.GetInt("CacheBalls_THD_04"));
     }
-  
+
+    [Fact]
+    public void ABallDroppedOnAnotherOfItsKindSwapsWithIt()
+    {
+      OnMap("THD/01");
+      for (int i = 0; i < 5 && Boot.Find("UI_HeroDialog(Clone)") != null; i++)
+        Boot.Run("wait 1.1", "tap Mask");   // the overture read: no story's mask over the screen
+      OpenLevel("THD", 2);
+      WorldDB.LevelInfo li = PlayerInfo.Instance.CurLevel;
+      Boot.Run("drag ReadyBall(Clone)#3 -180 -104");   // the second item ball (120, 0) onto the third (-60, -104)
+      Assert.Equal((int)li.ItemBalls[2], Ready().Balls[2].BallSubType);
+      Assert.Equal((int)li.ItemBalls[1], Ready().Balls[4].BallSubType);
+      Boot.Run("drag ReadyBall(Clone)#3 0 104");   // onto an effect ball (60, 104): no swap
+      Assert.Equal((int)li.ItemBalls[2], Ready().Balls[2].BallSubType);
+    }
+
     [Fact]
     public void StartWithTooLittleStrengthOpensTheStrengthShortageAndSpendsNothing()
     {
@@ -265,7 +264,7 @@ namespace Game.Tests
       Boot.Run("tap UIBtnMsgStart");
       Assert.NotNull(Boot.Find("DialogStrLeak(Clone)"));
       Assert.Equal(5, PlayerInfo.Instance.RemainStr);
-      Assert.Null(PlayerInfo.Instance.CurItemBalls.Count == 0 ? null : "");   // no fight set up
+      Assert.Empty(PlayerInfo.Instance.CurItemBalls);   // no fight set up
     }
 
     [Fact]
@@ -319,7 +318,7 @@ namespace Game.Tests
       Assert.Equal(0, PlayerInfo.Instance.GetLevelClearCount("THD", "Boss"));
       Assert.Equal(1, PlayerInfo.Instance.GetLevelClearResetCount("THD", "Boss"));
     }
-  
+
     // ---- 6. sweeping a cleared level ----
 
     [Fact]
@@ -328,7 +327,7 @@ namespace Game.Tests
       OnMap();
       Clear("THD", "01", 7);
       OpenLevel("THD", 1);
-      int gp = PlayerInfo.Instance.GP, str = PlayerInfo.Instance.RemainStr, gears = PlayerInfo.Instance.GetStuffCount("Gear", 0);
+      int gp = PlayerInfo.Instance.GP, str = PlayerInfo.Instance.RemainStr;
       Boot.Run("tap UIBtnMsgClearForClear", "wait 3");
       Assert.Equal(str - 8, PlayerInfo.Instance.RemainStr);
       Assert.Equal(1, PlayerInfo.Instance.MagicKey);
@@ -340,7 +339,7 @@ namespace Game.Tests
       Assert.Equal(str - 16, PlayerInfo.Instance.RemainStr);
       Assert.Equal(2, PlayerInfo.Instance.MagicKey);
     }
-  
+
     [Fact]
     public void ASweepCostsACPForEachMissingStarAndStopsAtTheDayLimit()
     {
@@ -359,7 +358,7 @@ namespace Game.Tests
       Assert.NotNull(Boot.Find("DialogChargeForClear(Clone)"));
       Assert.Equal(1, PlayerInfo.Instance.MagicKey);
     }
-  
+
     // ---- 7. the sky tower ----
 
     [Fact]
@@ -467,6 +466,19 @@ namespace Game.Tests
     }
 
     // ---- 11. scene transition and routing ----
+
+    [Fact]
+    public void TheWorldSceneReopensTheScreenThatTheFightWasStartedFrom()
+    {
+      OnMap();
+      OpenLevel("THD", 1);
+      ReturnToWorld();   // a fight not won: nothing cleared
+      Assert.Equal("THD", DialogCity.Instance.Info.Key);
+
+      PlayerInfo.Instance.CurCity = null;
+      ReturnToWorld();
+      Assert.NotNull(DialogWorld.Instance);
+    }
 
     [Fact]
     public void EndingIsShownOnceWhenAskedAgain()
