@@ -394,6 +394,23 @@ namespace Game.Tests
       Assert.NotNull(Ready());
     }
 
+    [Fact]
+    public void WithNoFreeTriesLeftTheTowerIsFoughtForCPAndALargerLoot()
+    {
+      OnMap("JT/Boss");
+      Boot.Run("wait 2");   // past the day's reset (three free tries)
+      PlayerInfo.Instance.SetTowerFreeCount(0);
+      PlayerInfo.Instance.SetTowerForceCount(2);
+      Boot.Run("tap UIBtnMsgTower", "wait 1", "tap UIBtnMsgForceTower");
+      Assert.NotNull(Boot.Find("DialogSomeLeak(Clone)"));   // no CP
+      Assert.Empty(PlayerInfo.Instance.CurItemBalls);
+
+      PlayerInfo.Instance.CP = WorldCfg.Inst.GetForceTowerSpend();
+      Boot.Run("tap UIBtnMsgForceTower");
+      Assert.Equal(3, PlayerInfo.Instance.TowerLootBias);   // the third paid try
+      Assert.Equal(3, PlayerInfo.Instance.CurItemBalls.Count);   // the fight set up
+    }
+
     // ---- 8. secret entrances ----
 
     [Fact]
