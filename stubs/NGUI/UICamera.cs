@@ -76,6 +76,8 @@ public class UICamera : MonoBehaviour
 		Notify(go, "OnPress", true);
 		touch.delta = delta;
 		touch.totalDelta += delta;
+		// The touch moves by the drag's delta (screen pixels) before OnDrag, as a finger does.
+		Input.s_mouse += new Vector3(delta.x, delta.y, 0f);
 		// A drag is not a click unless a handler says otherwise.
 		touch.clickNotification = ClickNotification.None;
 		Notify(go, "OnDrag", delta);
@@ -110,6 +112,12 @@ public class UICamera : MonoBehaviour
 	static MouseOrTouch Begin(GameObject go)
 	{
 		currentCamera = FindCamera();
+		// The touch starts on the object: Input.mousePosition is its point on the screen.
+		if (currentCamera != null)
+		{
+			Vector3 p = currentCamera.WorldToScreenPoint(go.transform.position);
+			Input.s_mouse = new Vector3(p.x, p.y, 0f);
+		}
 		MouseOrTouch touch = new MouseOrTouch();
 		touch.pressed = go;
 		currentTouch = touch;

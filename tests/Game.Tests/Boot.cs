@@ -1,6 +1,7 @@
 // Starts the game as the player does (scene builders, Resources loader, frames) on a fresh save folder.
 using System;
 using System.IO;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -20,9 +21,14 @@ namespace Game.Tests
       return dir;
     }
 
-    /// <summary>A fresh engine; loads the Start scene and runs its first frames.</summary>
+    /// <summary>A fresh engine, as a new process: the game's static events start empty (a screen that a
+    /// test left subscribed would answer the next test's taps); loads the Start scene and runs its first frames.</summary>
     public static void Start()
     {
+      foreach (Type t in typeof(PlayerInfo).Assembly.GetTypes())
+        foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+          if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral && !t.ContainsGenericParameters)
+            f.SetValue(null, null);
       Host.Reset();
       PrefabLoader.Clear();
       PlayerInfo.Instance = null;

@@ -48,6 +48,8 @@ namespace Game.Tests
       p.Username = "Tester";
       PlayerPrefs.SetInt("Turtorial_Overture", 1);
       p.ResetRevStrTime();
+      foreach (string t in SeenHints)
+        PlayerPrefs.SetInt(t, 1);
       if (setup != null) setup(p);
       p.CacheSave();
       Launch();
@@ -62,20 +64,52 @@ namespace Game.Tests
       Until(() => FightGenerator.Instance != null && FightGenerator.Instance.CurState == FightGenerator.State.Fighting);
     }
 
+    /// <summary>The in-fight hints (their own issue) that pause the fight: this player has seen them.</summary>
+    static readonly string[] SeenHints = {
+      "Tutorial_DialDrag_B2", "Tutorial_DialDrag_B3", "Tutorial_Crit", "Tutorial_CritBigWave", "Tutorial_RushBigWave",
+      "Tutorial_RushCrit", "Tutorial_PickMorale", "Tutorial_LevelupBall", "Tutorial_BallLevelupAll", "Tutorial_VehicleSkill",
+      "Tutorial_HitBlocker", "Tutorial_SpawnDoor", "Tutorial_AmorBreak", "Tutorial_Dizzy", "Tutorial_CorpsExplode",
+      "Tutorial_Crazy", "Tutorial_Stone", "Tutorial_Loot_Energy", "Tutorial_Loot_Blood", "Tutorial_Loot_Accel",
+      "Tutorial_Loot_Morale", "Tutorial_Loot_MoraleStatic" };
+
     static Vehicle V { get { return Vehicle.Instance; } }
     static Gun G { get { return Vehicle.Instance.GunMain; } }
 
     [Fact]
     public void Probe()
     {
-      InFight();
-      m_out.WriteLine("gun item " + G.BallItem + " effect " + G.BallEffect + " target " + G.GetTargetCreature());
-      foreach (Ball b in V.Balls) m_out.WriteLine(b.Mode + " " + b.ModeSubTypeString + " lv " + b.Level + "/" + b.MaxLevel + " sel " + b.Selected + " pos " + b.transform.localPosition);
-      m_out.WriteLine("power skill " + (V.PowerSkill != null) + " energy " + V.Energy + " morale " + V.Morale);
-      Boot.Run("wait 10");
-      m_out.WriteLine("gun item " + G.BallItem + " effect " + G.BallEffect + " target " + G.GetTargetCreature());
-      m_out.WriteLine("power skill " + (V.PowerSkill != null) + " energy " + V.Energy + " morale " + V.Morale + " accel " + V.Accel);
-      foreach (Aide a in V.Aides) m_out.WriteLine("aide " + a.CurState + " lv " + a.CurLevel + "/" + a.MaxLevel + " eng " + a.CurEnergy);
+      InFight(p => { p.SetItemBallRank(Ball.ItemBallType.TraceArea, 3); p.SetAideRank("HX_0", 2); });
+      m_out.WriteLine("balls " + V.Balls[0].ModeSubTypeString + " " + V.Balls[0].Level + "/" + V.Balls[0].MaxLevel);
+      V.Energy = 150;
+      Boot.Run("tap Ball(Clone)#1");
+      m_out.WriteLine("after tap: lv " + V.Balls[0].Level + " energy " + V.Energy + " gun lv " + G.ItemLevel + " back " + V.Balls[0].UISpriteBack.spriteName);
+      Boot.Run("wait 1");
+      m_out.WriteLine("bullets: " + string.Join(",", BulletNames()));
+      // skill
+      m_out.WriteLine("skill free " + PlayerInfo.Instance.VehicleInfos["HX"].FreeSkillCount + " cp " + PlayerInfo.Instance.CP + " label " + Boot.Find("UILabelFree")?.GetComponent<UILabel>().text);
+      Boot.Run("wait 2", "tap UIBtnMsgActive", "wait 1");
+      m_out.WriteLine("skill free " + PlayerInfo.Instance.VehicleInfos["HX"].FreeSkillCount + " cp " + PlayerInfo.Instance.CP);
+      // crit
+      V.Morale = 100;
+      Boot.Run("tap UIBtnMsgActCritSkill", "wait 0.5");
+      m_out.WriteLine("crit casting " + V.IsCritSkillCasting + " power " + G.IsPower + " interval " + G.CurShootInterval + " morale " + V.Morale);
+      Boot.Run("wait 6");
+      m_out.WriteLine("crit casting " + V.IsCritSkillCasting + " power " + G.IsPower + " interval " + G.CurShootInterval);
+      // accel
+      V.AddAccel();
+      m_out.WriteLine("accel " + V.Accel + " interval " + G.CurShootInterval);
+      // aides
+      Boot.Run("wait 20");
+      foreach (Aide a in V.Aides) m_out.WriteLine("aide " + a.CurState + " lv " + a.CurLevel + "/" + a.MaxLevel + " eng " + a.CurEnergy + " interval " + a.AttachGun.CurShootInterval);
+      m_out.WriteLine("ts " + Time.timeScale + " crit time " + V.CurCritSkillLastTime + " fight interval " + V.FightInterval + " range " + V.FightRange);
+      m_out.WriteLine("hp " + V.Crt.RemainHP + "/" + V.Crt.CurHP + " shield " + V.Crt.CurAmorGrow + "/" + V.Crt.AmorGrow + " state " + FightGenerator.Instance.CurState);
+    }
+
+    static List<string> BulletNames()
+    {
+      List<string> r = new List<string>();
+      foreach (Bullet b in CameraHandle.Instance.GetComponentsInChildren<Bullet>()) if (!r.Contains(b.name)) r.Add(b.name);
+      return r;
     }
   }
 }

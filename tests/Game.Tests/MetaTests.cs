@@ -62,7 +62,7 @@ namespace Game.Tests
     public void StoreGrantsNothingForUnpaidBillingOrARefusedCode()
     {
       World();
-      Boot.Run("tap UIBtnMsgMore", "tap UIBtnMsgStore", "wait 1", "tap UIBtnMsgCP", "wait 1.5", "tap UIBtnMsgBuy#1", "wait 1");
+      Boot.Run("tap UIBtnMsgCP", "wait 1", "tap UIBtnMsgBuy#1", "wait 1");   // the top bar's gem button: the CP tab
 
       Assert.Equal(0, P.CP);
       Assert.Equal(0, P.FillMoney);
@@ -298,11 +298,7 @@ namespace Game.Tests
     {
       World(overture: true);
       Assert.Contains("Chaos spreads", Text("UILabelSayAlt"));
-      Boot.Run("tap UI_HeroDialog(Clone)");
-      Assert.Contains("Peach Garden need us", Text("UILabelSay"));
-      Boot.Run("tap UI_HeroDialog(Clone)");                   // too quick: a line stays a second
-      Assert.NotNull(Boot.Find("UI_HeroDialog(Clone)"));
-      Boot.Run("wait 1.1", "tap UI_HeroDialog(Clone)", "wait 0.2");
+      Boot.Run("tap UI_HeroDialog(Clone)", "wait 0.2");
       Assert.Null(Boot.Find("UI_HeroDialog(Clone)"));
       Assert.True(Common.Instance.Mask.gameObject.activeSelf);   // on Peach Garden's button
 

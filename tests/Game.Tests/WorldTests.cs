@@ -1,6 +1,5 @@
 // World map, cities and levels: the city flow's screens, reached by taps from the world map.
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,25 +13,14 @@ namespace Game.Tests
     static void OnMap(params string[] cleared)
     {
       Boot.NewSave();
-      Launch();
+      Boot.Start();
       Boot.Run("tap UIBtnMsgPlay", "wait 1");
       foreach (string c in cleared)
         Clear(c.Split('/')[0], c.Split('/')[1], 1);
       PlayerInfo.Instance.CacheSave();
-      Launch();
+      Boot.Start();
       Boot.Run("tap UIBtnMsgPlay");
       Until(() => SceneWorld.Instance != null && SceneWorld.Instance.CurContent != null);
-    }
-
-    /// <summary>Boot.Start as a new process: the game's static events start empty (a test's screens
-    /// left subscribed, e.g. a story dialog to MaskUI.OnStaticClick, would answer the next test's taps).</summary>
-    static void Launch()
-    {
-      foreach (Type t in typeof(PlayerInfo).Assembly.GetTypes())
-        foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-          if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral && !t.ContainsGenericParameters)
-            f.SetValue(null, null);
-      Boot.Start();
     }
 
     /// <summary>Runs frames until the condition holds (at most 10 s).</summary>
