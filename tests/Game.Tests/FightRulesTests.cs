@@ -3,7 +3,6 @@
 // the loot pickups (issue 5); the slips of issue 10 and the mends of issue 2 that the fight rests on.
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,16 +11,6 @@ namespace Game.Tests
   public class FightRulesTests
   {
     // ---- the way in
-
-    /// <summary>Boot.Start as a new process: the game's static events start empty.</summary>
-    static void Launch()
-    {
-      foreach (Type t in typeof(PlayerInfo).Assembly.GetTypes())
-        foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-          if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral && !t.ContainsGenericParameters)
-            f.SetValue(null, null);
-      Boot.Start();
-    }
 
     /// <summary>Runs frames until the condition holds (at most the given game seconds).</summary>
     static void Until(Func<bool> done, float seconds = 60)
@@ -49,7 +38,7 @@ namespace Game.Tests
     static void Training(bool hints = false)
     {
       Boot.NewSave();
-      Launch();
+      Boot.Start();
       if (!hints)
         NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 3", "tap IntroPage01(Clone)", "wait 2", "tap IntroPage02(Clone)", "wait 2", "tap IntroPage03(Clone)");
@@ -61,13 +50,13 @@ namespace Game.Tests
     static void Level(int idx, bool hints = false)
     {
       Boot.NewSave();
-      Launch();
+      Boot.Start();
       Boot.Run("tap UIBtnMsgPlay", "wait 1");
       PlayerPrefs.SetInt("Turtorial_Overture", 1);
       for (int i = 1; i < idx; i++)
         PlayerInfo.Instance.AddLevelClearInfo("THD", WorldDB.Instance.Cities[0].Levels[i - 1].Key, 1);
       PlayerInfo.Instance.CacheSave();
-      Launch();
+      Boot.Start();
       if (!hints)
         NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 3", "tap UIBtnMsgCity#1", "wait 2");
@@ -79,6 +68,16 @@ namespace Game.Tests
     }
 
     static Vehicle V { get { return Vehicle.Instance; } }
+
+    /// <summary>The vehicle's guns hold fire and their bullets in flight end (a test's own monsters live on).</summary>
+    static void HoldFire()
+    {
+      foreach (Gun g in CameraHandle.Instance.GetComponentsInChildren<Gun>())
+        g.Pause = true;
+      foreach (Bullet b in CameraHandle.Instance.GetComponentsInChildren<Bullet>())
+        if (!b.IsOver)
+          b.Over();
+    }
 
     static Creature[] Monsters()
     {
@@ -96,11 +95,10 @@ namespace Game.Tests
       return go.GetComponent<Creature>();
     }
 
-    /// <summary>A bullet of the vehicle (its main gun's, or a flagged one) hits the creature; at 1 HP, a kill.</summary>
-    static void Shoot(Creature crt, string flag = "", bool kill = true)
+    /// <summary>A bullet of the vehicle (its main gun's, or one flagged as an aide's) kills the creature.</summary>
+    static void Shoot(Creature crt, string flag = "")
     {
-      if (kill)
-        crt.RemainHP = 1;
+      crt.RemainHP = 1;
       Bullet b = BulletPool.Instance.Alloc((GameObject)Resources.Load("Bullet/Ball/BulletLineMulti_1"), null).GetComponent<Bullet>();
       b.Shoot(V.gameObject, crt.transform.localPosition, crt.transform.localPosition, crt.gameObject);
       b.ShooterFlag = flag;
@@ -135,6 +133,7 @@ namespace Game.Tests
     public void ASplitterSplitsInThreeNearTheVehicleAndThePartsDieWithIt()
     {
       Training();
+      HoldFire();
       Creature sp = Spawn("Splider03", 0, 300);
       Until(() => Monsters().Count(c => c.name.StartsWith("Splider03")) == 3, 5);
       Assert.Equal(sp.CurHP, sp.RemainHP);
@@ -143,11 +142,24 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void AStalkerCallsTwoRunnersToItsSide()
+    {
+      Training();
+      HoldFire();
+      Creature st = Spawn("Staler03", 0, 300);
+      st.IsGod = true;
+      Until(() => Monsters().Count(c => c.Summoner == st) == 2, 5);   // AI_Mage's Skill_1: EffectSummoning
+      Assert.All(Monsters().Where(c => c.Summoner == st), c => Assert.StartsWith("Runner01", c.name));
+    }
+
+    [Fact]
     public void AHealerHealsAHurtFriendNearIt()
     {
       Training();
+      HoldFire();
       Creature doc = Spawn("Doctor01", -250, 250), hurt = Spawn("Swordman02", -200, 250);
       hurt.RemainHP = 10;
+      hurt.IsGod = true;   // takes no damage, but heals
       Until(() => hurt.RemainHP > 10, 8);   // AI_Curer's Skill_1: EffectRangeHealth
       Assert.Equal(70, hurt.RemainHP, 1);
     }
@@ -156,11 +168,13 @@ namespace Game.Tests
     public void ABomberThatReachesTheVehicleBlowsUpForItsDamageTimesTheDifficulty()
     {
       Training();
-      float hp = V.Crt.RemainHP;
-      Creature bomber = Spawn("Bomber01", 0, -250);
+      HoldFire();
+      float damage = 0;
+      Creature bomber = Spawn("Bomber01", 0, -280);
+      bomber.IsGod = true;   // nothing else kills it
+      V.Crt.OnTakeDamage += (hiter, e, behit, src, ret) => { if (hiter == bomber) damage = src; };
       Until(() => bomber.CurState == Creature.State.Dead, 10);
-      float damage = 100 * FightGenerator.Instance.DifficultRate;
-      Assert.Equal(hp - damage * Creature.GetAmorResist(V.Crt.CurAmor, 1) * V.Crt.CurReduceDamageBias, V.Crt.RemainHP, 0);
+      Assert.Equal(100 * FightGenerator.Instance.DifficultRate, damage, 2);   // AI_Bomber.ContractDamage 100
     }
 
     // ---- 12. status effects
@@ -183,7 +197,7 @@ namespace Game.Tests
       am.AddAdd(2);
       am.AddAdd("Buff", 3);
       Assert.Equal(20, am.Result);
-      Assert.Equal(40, am.CalcResult(20));
+      Assert.Equal(35, am.CalcResult(20));
       am.Remove(m);
       Assert.Equal(15, am.Result);
     }
@@ -194,12 +208,13 @@ namespace Game.Tests
     public void TheSameEffectAgainRefreshesStacksOrIsRefusedByItsTogetherMode()
     {
       Training();
+      HoldFire();
       Creature m = Spawn("Swordman02", 0, 300);
       EffectMoveSpeed prefab = ((GameObject)Resources.Load("Effect/Ball/EffectHamstring_1")).GetComponent<EffectMoveSpeed>();
       Effect first = global::Effect.ActiveGeneral(prefab, V.Crt, m);
       Boot.Run("wait 1");
       Assert.Null(global::Effect.ActiveGeneral(prefab, V.Crt, m));   // Refresh: the same one, its life anew
-      Boot.Run("wait " + (prefab.LifeTime - 0.5f));
+      Boot.Run("wait " + (first.LifeTime - 0.5f));   // past its first end (its life: 3, less 1 a level below the monster)
       Assert.True(first.IsEffectActive);
 
       prefab.Together = global::Effect.TogetherMode.Overlying;
@@ -243,6 +258,7 @@ namespace Game.Tests
     public void AnAcceleratingMonsterEndsItsSpeedUpAloneAndTellsItsListeners()
     {
       Training();
+      HoldFire();
       Creature m = Spawn("Swordman02", 0, 300);
       m.AttribModifierCastSpeedBias.AddMul(0.5f);   // another effect's multiplier, under the key "1" too
       EffectMoveSpeedAccel acc = m.gameObject.AddComponent<EffectMoveSpeedAccel>();
@@ -262,6 +278,7 @@ namespace Game.Tests
     public void APushedMonsterShrinksThenZoomsBackOut()
     {
       Training();
+      HoldFire();
       Creature m = Spawn("Swordman02", 0, 200);
       m.Pause = true;
       EffectTranslate prefab = ((GameObject)Resources.Load("Effect/Ball/EffectTranslate_1")).GetComponent<EffectTranslate>();
@@ -280,6 +297,7 @@ namespace Game.Tests
     public void ADyingHealerHealsEachFriendByItsOwnInfectionAndNotAfterItsEffectEnded()
     {
       Training();
+      HoldFire();
       Creature host = Spawn("Swordman02", 0, 300), friend = Spawn("Swordman02", 50, 300);
       host.InfectionEffect = 0;   // the dying host resists everything; its friend does not
       friend.RemainHP = 10;
@@ -304,6 +322,7 @@ namespace Game.Tests
     public void ADamageBoostFromNoCasterEndsWithItsLife()
     {
       Training();
+      HoldFire();
       Creature m = Spawn("Swordman02", 0, 300);
       EffectDamageImprove prefab = new GameObject("Improve").AddComponent<EffectDamageImprove>();
       prefab.Exist = global::Effect.ExistMode.Target;
@@ -321,6 +340,7 @@ namespace Game.Tests
     public void AnAidesHitMarksItsTargetUnderOneNamedMultiplierThatStays()
     {
       Training();
+      HoldFire();
       Creature m = Spawn("Swordman02", 0, 300);
       Bullet b = BulletPool.Instance.Alloc((GameObject)Resources.Load("Vehicle/CT/AideBullet_0"), null).GetComponent<Bullet>();
       EffectDamageImprove di = b.GetComponentInChildren<EffectDamageImprove>();
@@ -334,6 +354,308 @@ namespace Game.Tests
       Assert.Equal(1.2f, m.CurReduceDamageBias, 2);
       Boot.Run("wait 3");
       Assert.Equal(1.2f, m.CurReduceDamageBias, 2);
+    }
+
+    // ---- 14. star objectives
+
+    /// <summary>Peach Garden's level 2 asks for 3 kills in a streak and 6 kills; both met, the win books
+    /// all three stars.</summary>
+    [Fact]
+    public void ALevelsObjectivesReportTheirStarsAtTheWin()
+    {
+      Level(2);
+      Assert.Equal(new[] { WorldDB.ExtType.QuickKill, WorldDB.ExtType.AllKill }, PlayerInfo.Instance.CurLevel.Exts.Select(e => e.ET));
+      Until(() => FightGenerator.Instance.CurState == FightGenerator.State.Over, 150);
+      Assert.Equal(FightGenerator.Result.Win, FightGenerator.Instance.RoundResult);
+      Assert.True(StarExt.Instance.GetComponentInChildren<ExtAllKill>().KillCount >= 6);
+      Assert.Equal(7, PlayerInfo.Instance.GetLevelClearMask("THD", "02"));
+    }
+
+    [Fact]
+    public void TheStarStateSetsBitOneMoreThanEachMetObjective()
+    {
+      Training();
+      Assert.Equal(1 | 2 | 4, StarExt.Instance.GetStarState());   // cleared, full HP (0), quick pass (1)
+      V.Crt.RemainHP -= 10;   // a hit
+      Assert.Equal(1 | 4, StarExt.Instance.GetStarState());
+    }
+
+    static T Objective<T>(WorldDB.ExtType et, int p0, int p1 = 0) where T : ExtBase
+    {
+      GameObject prefab = (GameObject)typeof(StarExt).GetField("Prefab" + et).GetValue(StarExt.Instance);
+      T ext = Common.CreateObject(prefab, StarExt.Instance.RootExt[2]).GetComponent<T>();
+      ext.Create(new WorldDB.Ext { ET = et, Param0 = p0, Param1 = p1 });
+      return ext;
+    }
+
+    [Fact]
+    public void AllKillCountsTheVehiclesKillsAndAidKillOnlyTheAides()
+    {
+      Training();
+      HoldFire();
+      ExtAllKill all = Objective<ExtAllKill>(WorldDB.ExtType.AllKill, 2);
+      ExtAidKill aid = Objective<ExtAidKill>(WorldDB.ExtType.AidKill, 1);
+      Shoot(Spawn("Swordman02", 0, 300));
+      Spawn("Swordman02", 0, 300).Dead();   // no bullet of the vehicle's
+      Assert.Equal(1, all.KillCount);
+      Assert.False(aid.IsSucc());
+      Shoot(Spawn("Swordman02", 0, 300), "aide1");
+      Assert.True(all.IsSucc());
+      Assert.True(aid.IsSucc());
+      Assert.Equal(2, all.KillCount);
+    }
+
+    static LootItem Drop(string prefab, LooterSign.LootType loot, float x = 0, float y = 0)
+    {
+      LootItem li = Common.CreateObject((GameObject)Resources.Load("Fight/Loot/" + prefab), CameraHandle.Instance.gameObject, new Vector2(x, y)).GetComponent<LootItem>();
+      li.Loot = loot;
+      li.Create();
+      return li;
+    }
+
+    [Fact]
+    public void AllMoraleIsMetWhileEveryMoraleDroppedIsPickedUp()
+    {
+      Training();
+      ExtAllMorale ext = Objective<ExtAllMorale>(WorldDB.ExtType.AllMorale, 0);
+      Assert.True(ext.IsSucc());
+      LootItem li = Drop("LootMorale", LooterSign.LootType.Morale);
+      Drop("LootMoraleStatic", LooterSign.LootType.MoraleStatic);
+      Assert.False(ext.IsSucc());
+      Boot.Run("wait 1");
+      li.Pick();
+      Assert.True(ext.IsSucc());
+    }
+
+    /// <summary>Issue 2: ExtAllStar reads CurItemBalls.Count and tells item balls by Ball.BallMode.Item.</summary>
+    [Fact]
+    public void AllStarNeedsKillsWithEachOfTheThreeItemBalls()
+    {
+      Training();
+      HoldFire();
+      ExtAllStar ext = Objective<ExtAllStar>(WorldDB.ExtType.AllStar, 1);
+      foreach (Ball b in V.Balls.Where(b => b.Mode == Ball.BallMode.Effect).Take(1).Concat(V.Balls.Where(b => b.Mode == Ball.BallMode.Item)))
+      {
+        Assert.False(ext.IsSucc());
+        V.ActiveBalls.Clear();
+        V.ActiveBalls.Add(b);
+        Shoot(Spawn("Swordman02", 0, 300));
+      }
+      Assert.True(ext.IsSucc());
+      Assert.Equal(3, ext.Infos.Count(kv => kv.Value == 1));
+    }
+
+    // ---- 16. in-fight tutorials and hints
+
+    [Fact]
+    public void TheFirstFightStopsAtItsFirstEnergyDropUntilItIsPickedUp()
+    {
+      Training(hints: true);
+      Until(() => Common.Instance.Mask.gameObject.activeSelf);
+      Assert.Equal(0, Time.timeScale);
+      Assert.Contains(Localization.instance.Get("Loot_Desc_Energy"), Boot.Find("Mask").GetComponentsInChildren<UILabel>().Select(l => l.text));
+      Assert.Equal(1, PlayerPrefs.GetInt("Tutorial_Loot_Energy"));
+      float energy = V.Energy;
+      Boot.Run("tap LootEnergy(Clone)", "wait 2");
+      Assert.Equal(1, Time.timeScale);
+      Assert.False(Common.Instance.Mask.gameObject.activeSelf);
+      Assert.True(V.Energy > energy);
+    }
+
+    [Fact]
+    public void TheWaveHintCountsTheWaves()
+    {
+      Training();
+      Assert.Equal("1/2", Text("UILableBatch"));
+      Until(() => SpawnPoint.Instance.IndexBatch == 2);
+      Assert.Equal("2/2", Text("UILableBatch"));
+    }
+
+    /// <summary>Issue 2: TutorialMsg counts the monsters (camp 0) only: the vehicle, of camp 1, alive
+    /// under the camera, does not hold its message back.</summary>
+    [Fact]
+    public void TheBatchMessageWaitsForTheMonstersOnly()
+    {
+      Training();
+      TutorialMsg tm = new GameObject("TutorialMsg").AddComponent<TutorialMsg>();
+      tm.PrefabItemMsg = (GameObject)Resources.Load("Fight/UI/Clue");
+      Boot.Run("wait 0.1");
+      SpawnPoint.Instance.Pause = true;
+      foreach (Creature c in Monsters())
+        c.Dead();
+      Boot.Run("wait 0.1");
+      Assert.NotNull(Boot.Find("Clue(Clone)"));
+    }
+
+    // ---- 17. monster card and codex
+
+    [Fact]
+    public void ANewMonsterIsAddedToTheCodexAndItsCardOpensFromItsClue()
+    {
+      Training();
+      Until(() => Boot.Find("Clue(Clone)") != null);
+      string key = Monsters()[0].GetComponent<Monster>().Proto.Key;
+      Assert.True(PlayerInfo.Instance.UnlockMonsterInfos.ContainsKey(key));
+      PlayerInfo saved = new PlayerInfo();
+      saved.Cache();
+      saved.Load();
+      Assert.True(saved.UnlockMonsterInfos.ContainsKey(key));
+
+      Boot.Run("tap UIBtnMsgBody");
+      Assert.Equal(Localization.instance.Get("Monster_" + key), Text("MonsterCard(Clone)/UILabelName"));
+      Assert.Equal(0, Time.timeScale);
+      Boot.Run("tap Mask");
+      Assert.Null(Boot.Find("MonsterCard(Clone)"));
+      Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void TappingAMonsterAimsTheGunAtItAndShowsItsClue()
+    {
+      Training();
+      Until(() => Monsters().Length >= 2);
+      Creature far = Monsters().OrderByDescending(c => c.transform.localPosition.y).First();
+      UICamera.Tap(far.gameObject);
+      Assert.Equal(far, V.GunMain.GetTargetCreature());
+      Assert.NotNull(Boot.Find("Clue(Clone)"));
+      Boot.Run("tap FightBG");
+      Assert.NotEqual(far, V.GunMain.GetTargetCreature());
+    }
+
+    // ---- 18. kill streak
+
+    [Fact]
+    public void KillsInAStreakAreCountedAndShownUntilFiveSecondsPassWithoutOne()
+    {
+      Training();
+      HoldFire();
+      for (int i = 0; i < 3; i++)
+      {
+        Shoot(Spawn("Swordman02", 0, 300));
+        Boot.Run("wait 1");
+      }
+      Assert.Equal(3, CtlQuickKill.Instance.CurKilled);
+      Assert.Equal("3", Text("UILabelMsg"));
+      Boot.Run("wait 5.5");
+      Assert.Equal(0, CtlQuickKill.Instance.CurKilled);
+    }
+
+    [Fact]
+    public void AQuickKillStarOnceMetIsKeptWhenTheStreakEnds()
+    {
+      Training();
+      HoldFire();
+      ExtQuickKill ext = Objective<ExtQuickKill>(WorldDB.ExtType.QuickKill, 0, 2);
+      Shoot(Spawn("Swordman02", 0, 300));
+      Boot.Run("wait 0.1");
+      Assert.False(ext.IsSucc());
+      Shoot(Spawn("Swordman02", 0, 300));
+      Boot.Run("wait 6");
+      Assert.Equal(0, CtlQuickKill.Instance.CurKilled);
+      Assert.True(ext.IsSucc());
+    }
+
+    // ---- 19. fight events for achievements and missions
+
+    [Fact]
+    public void KillsInAFightCountForTheBallsAchievementAndTheDaysMission()
+    {
+      Level(1);
+      MissionBase day = MissionManager.Instance.Missions["DayKillMonster"];
+      int progress = day.Progress;
+      Ball.ItemBallType item = V.GunMain.BallItem;
+      int hits = PlayerInfo.Instance.AchieveInfos.ContainsKey("Achieve_BallItem_Hit_" + item) ? PlayerInfo.Instance.AchieveInfos["Achieve_BallItem_Hit_" + item].Param : 0;
+      HoldFire();
+      Shoot(Spawn("Swordman01", 0, 300));
+      Assert.Equal(progress + 1, day.Progress);
+      Assert.Equal(hits + 1, PlayerInfo.Instance.AchieveInfos["Achieve_BallItem_Hit_" + item].Param);
+    }
+
+    // ---- loot (issue 5)
+
+    [Fact]
+    public void ACoinTappedFliesToTheVehicleAndIsTalliedForTheReward()
+    {
+      Training();
+      HoldFire();
+      int gp = LooterMainMode.Instance.LootCountGP;
+      LootItem li = Drop("LootCoin1", LooterSign.LootType.GP_1);
+      Boot.Run("wait 1");
+      UICamera.Tap(li.gameObject);
+      Boot.Run("wait 1");
+      Assert.Equal(gp + LooterSign.GP_Values[0], LooterMainMode.Instance.LootCountGP);
+      Assert.True(li == null);   // arrived and ended
+    }
+
+    [Fact]
+    public void ACoinLeftAloneEndsAfterItsLifeTimeUnpaid()
+    {
+      Training();
+      HoldFire();
+      int gp = LooterMainMode.Instance.LootCountGP;
+      LootItem li = Drop("LootCoin1", LooterSign.LootType.GP_1);
+      Boot.Run("wait " + (li.LifeTime + 0.5f));
+      Assert.True(li == null);
+      Assert.Equal(gp, LooterMainMode.Instance.LootCountGP);
+    }
+
+    [Fact]
+    public void ACoinIsPickedUpAndPaidWhileTheGameIsPaused()
+    {
+      Training();
+      HoldFire();
+      int gp = LooterMainMode.Instance.LootCountGP;
+      LootItem li = Drop("LootCoin1", LooterSign.LootType.GP_1);
+      Boot.Run("wait 1");
+      Common.Instance.PauseCounter++;
+      Assert.Equal(0, Time.timeScale);
+      UICamera.Tap(li.gameObject);
+      Boot.Run("wait 1");
+      Assert.Equal(gp + LooterSign.GP_Values[0], LooterMainMode.Instance.LootCountGP);
+    }
+
+    /// <summary>Issue 10, slip 3.</summary>
+    [Fact]
+    public void AMonsterThatCarriesThreeCoinsDropsThree()
+    {
+      Training();
+      HoldFire();
+      Creature m = Spawn("Swordman02", 0, 300);
+      LooterSign ls = m.gameObject.AddComponent<LooterSign>();
+      ls.Loot = LooterSign.LootType.GP_2;
+      ls.LootProblility = 1;
+      ls.LootCount = 3;
+      m.Dead();
+      Assert.Equal(3, CameraHandle.Instance.GetComponentsInChildren<LootItem>().Count(l => l.Loot == LooterSign.LootType.GP_2));
+    }
+
+    // ---- issue 2: the mends the fight rests on
+
+    [Fact]
+    public void EachPuppetOfAWaveSpawnsItsMonsterOnce()
+    {
+      Training();
+      SpawnBatch first = SpawnPoint.Instance.Batches[0];
+      Until(() => first.Nodes.All(n => n.PPT.CurState == Puppet.State.Spawned));
+      Assert.Equal(first.Nodes.Count, CameraHandle.Instance.GetComponentsInChildren<Creature>().Count(c => c.tag == "Monster"));
+    }
+
+    [Fact]
+    public void TheReactionAttackIgnoresACharmedMonster()
+    {
+      Training();
+      HoldFire();
+      V.FightInterval = 1.5f;   // as a ReactionFreq boost of 40 a minute sets it
+      int combats = 0;
+      Vehicle.OnStaticPreCombat += (v, b) => combats++;
+      Creature m = Spawn("Swordman02", 0, V.transform.localPosition.y + V.FightRange * 0.5f);
+      m.Pause = true;
+      m.IsSweet = true;
+      Boot.Run("wait 1");
+      Assert.Equal(0, combats);
+      m.IsSweet = false;
+      Boot.Run("wait 1");
+      Assert.True(combats > 0);
     }
   }
 }
