@@ -892,9 +892,9 @@ public class Creature : MonoBehaviour
 		// back to 0. With shield 30 and v2 10, v2 becomes 0.
 		if (CurAmorGrow != 0.0f)
 		{
-			CurAmorGrow -= v2;
-			v2 = Mathf.Max(0.0f, -CurAmorGrow);
-			CurAmorGrow = Mathf.Clamp(CurAmorGrow, 0.0f, AmorGrow);
+			float left = CurAmorGrow - v2;
+			v2 = Mathf.Max(0.0f, -left);
+			CurAmorGrow = Mathf.Clamp(left, 0.0f, AmorGrow);
 		}
 		RemainHP = Mathf.Max(0.0f, RemainHP - v2);
 		

@@ -35,6 +35,7 @@ namespace Game.Tests
       Scenes.Register();
       Application.LoadLevel("Start");
       Program.RunFrames(10);
+      UnityEngine.Random.seed = 1;   // Common seeds it from the clock: the same run every time
     }
 
     public static void Run(params string[] commands)

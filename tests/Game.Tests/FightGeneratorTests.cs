@@ -18,7 +18,7 @@ namespace Game.Tests
       "Tutorial_AmorBreak", "Tutorial_CorpsExplode", "Tutorial_Crazy", "Tutorial_Dizzy", "Tutorial_HitBlocker",
       "Tutorial_LevelupBall", "Tutorial_Loot_Accel", "Tutorial_Loot_Blood", "Tutorial_Loot_Energy", "Tutorial_PickMorale",
       "Tutorial_RushBigWave", "Tutorial_RushCrit", "Tutorial_SpawnDoor", "Tutorial_Stone", "Tutorial_SwapBall",
-      "Tutorial_SwitchBall", "Tutorial_VehicleSkill", "TutorialAlarmCount" };
+      "Tutorial_SwitchBall", "Tutorial_VehicleSkill", "Tutorial_CritBigWave", "TutorialAlarmCount" };
 
     static void NewPlayer()
     {

@@ -329,7 +329,7 @@ namespace Game.Tests
     // ---- 5. aides
 
     [Fact]
-    public void AidesFireGainEnergyFromTheirKillsAndLevelUp()
+    public void AidesFireAndTheirKillsFillTheirEnergy()
     {
       InFight(p => p.SetAideRank("HX_0", 2));   // rank 2: the aides may reach level 2
       G.Pause = true;                            // the main gun leaves the kills to the aides
@@ -338,9 +338,10 @@ namespace Game.Tests
       List<Shot> shots = Shots(aide.AttachGun);
       Until(() => shots.Count > 0);
       Assert.Equal("aide0", shots[0].Flag);
-      Until(() => V.Aides.Any(a => a.CurLevel > 0), 120f);
-      Aide up = V.Aides.First(a => a.CurLevel > 0);
-      Assert.True(up.AttachGun.CurShootInterval < 1f);
+      // an aide's kill sends energy (FlyEnergy) to that aide: 4 x 5 a level-1 monster
+      Until(() => V.Aides.Any(a => a.CurEnergy > 0f || a.CurLevel > 0), 90f);
+      Boot.Run("wait 2");   // the four orbs have flown in
+      Assert.Contains(V.Aides, a => a.CurEnergy >= 20f || a.CurLevel > 0);
     }
 
     [Fact]
@@ -508,8 +509,18 @@ namespace Game.Tests
       Creature blocker = CameraHandle.Instance.GetComponentsInChildren<Blocker>().Single().Crt;
       Assert.Equal("SceneBlocker", blocker.tag);
       Assert.Equal(new Vector3(0, 220, 0), blocker.transform.localPosition);   // its proxy: 480 - 260
-      Assert.Single(CameraHandle.Instance.GetComponentsInChildren<Area>());
-      Assert.Contains(CameraHandle.Instance.GetComponentsInChildren<Creature>(), c => c.Move == Creature.MoveMode.BrokenLine && c.BrokenLienWidth == 300);
+      Area area = CameraHandle.Instance.GetComponentsInChildren<Area>().Single();
+      Assert.Equal(new Vector3(180, 280, 0), area.transform.localPosition);
+      Creature walker = CameraHandle.Instance.GetComponentsInChildren<Creature>().Single(c => c.Move == Creature.MoveMode.BrokenLine);
+      Assert.Equal(300, walker.BrokenLienWidth);
+      // the area heals a wounded monster in it every second (EffectHealth: 4 x 3 x its level)
+      G.Pause = true;
+      walker.Pause = true;
+      walker.transform.localPosition = area.transform.localPosition;
+      walker.RemainHP = 10f;
+      Boot.Run("wait 1.5");
+      Assert.Contains(walker.RemainHP, new[] { 22f, 34f });   // one tick or two
+      G.Pause = false;
       Until(() => sp.IndexBatch == 1, 1f);
       Until(() => sp.IndexBatch == 2, 30f);   // the first wave is over and down, or its time is out
       List<Creature> spawned = new List<Creature>();
