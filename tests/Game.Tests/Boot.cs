@@ -38,6 +38,19 @@ namespace Game.Tests
       UnityEngine.Random.seed = 1;   // Common seeds it from the clock: the same run every time
     }
 
+    /// <summary>The PlayerPrefs that tell the in-fight tutorials they were seen: a fight without hints.</summary>
+    public static void NoHints()
+    {
+      foreach (string k in new[] { "Tutorial_DialDrag_B2", "Tutorial_DialDrag_B3", "Tutorial_Crit", "Tutorial_CritBigWave",
+        "Tutorial_RushBigWave", "Tutorial_Loot_Energy", "Tutorial_Loot_Accel", "Tutorial_Loot_Blood", "Tutorial_Loot_Morale",
+        "Tutorial_Loot_MoraleStatic", "Tutorial_PickMorale", "Tutorial_RushCrit", "Tutorial_LevelupBall", "Tutorial_VehicleSkill",
+        "Tutorial_HitBlocker", "Tutorial_SpawnDoor", "Tutorial_AmorBreak", "Tutorial_Dizzy", "Tutorial_Crazy", "Tutorial_Stone",
+        "Tutorial_CorpsExplode", "Tutorial_SwapBall", "Tutorial_SwitchBall" })
+        PlayerPrefs.SetInt(k, 1);
+      PlayerPrefs.SetInt("TutorialAlarmCount", 5);
+      PlayerPrefs.SetInt("Tutorial_BallLevelupAll", 5);
+    }
+
     public static void Run(params string[] commands)
     {
       foreach (string c in commands)

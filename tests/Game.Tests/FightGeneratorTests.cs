@@ -13,18 +13,11 @@ namespace Game.Tests
   {
     static FightGenerator FG { get { return FightGenerator.Instance; } }
 
-    /// <summary>The fight's tutorials, seen: none of them pauses the fight here.</summary>
-    static readonly string[] Tutorials = {
-      "Tutorial_AmorBreak", "Tutorial_CorpsExplode", "Tutorial_Crazy", "Tutorial_Dizzy", "Tutorial_HitBlocker",
-      "Tutorial_LevelupBall", "Tutorial_Loot_Accel", "Tutorial_Loot_Blood", "Tutorial_Loot_Energy", "Tutorial_PickMorale",
-      "Tutorial_RushBigWave", "Tutorial_RushCrit", "Tutorial_SpawnDoor", "Tutorial_Stone", "Tutorial_SwapBall",
-      "Tutorial_SwitchBall", "Tutorial_VehicleSkill", "Tutorial_CritBigWave", "TutorialAlarmCount" };
-
     static void NewPlayer()
     {
       Boot.NewSave();
       Boot.Start();
-      foreach (string k in Tutorials) PlayerPrefs.SetInt(k, k == "TutorialAlarmCount" ? 5 : 1);
+      Boot.NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 1");
     }
 

@@ -22,25 +22,13 @@ namespace Game.Tests
 
     static bool Fighting { get { return FightGenerator.Instance != null && FightGenerator.Instance.CurState == FightGenerator.State.Fighting; } }
 
-    /// <summary>The PlayerPrefs that tell the in-fight tutorials they were seen: a fight without hints.</summary>
-    public static void NoHints()
-    {
-      foreach (string k in new[] { "Tutorial_DialDrag_B2", "Tutorial_DialDrag_B3", "Tutorial_Crit", "Tutorial_CritBigWave",
-        "Tutorial_RushBigWave", "Tutorial_Loot_Energy", "Tutorial_Loot_Accel", "Tutorial_Loot_Blood", "Tutorial_PickMorale",
-        "Tutorial_RushCrit", "Tutorial_LevelupBall", "Tutorial_VehicleSkill", "Tutorial_HitBlocker", "Tutorial_SpawnDoor",
-        "Tutorial_AmorBreak", "Tutorial_Dizzy", "Tutorial_Crazy", "Tutorial_Stone", "Tutorial_CorpsExplode" })
-        PlayerPrefs.SetInt(k, 1);
-      PlayerPrefs.SetInt("TutorialAlarmCount", 5);
-      PlayerPrefs.SetInt("Tutorial_BallLevelupAll", 5);
-    }
-
     /// <summary>A new player: Play, the intro's pages, and its training fight (Secret/Overview, CT) under way.</summary>
     static void Training(bool hints = false)
     {
       Boot.NewSave();
       Boot.Start();
       if (!hints)
-        NoHints();
+        Boot.NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 3", "tap IntroPage01(Clone)", "wait 2", "tap IntroPage02(Clone)", "wait 2", "tap IntroPage03(Clone)");
       Until(() => Fighting);
     }
@@ -58,7 +46,7 @@ namespace Game.Tests
       PlayerInfo.Instance.CacheSave();
       Boot.Start();
       if (!hints)
-        NoHints();
+        Boot.NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 3", "tap UIBtnMsgCity#1", "wait 2");
       if (SceneWorld.Instance.CurContent.GetComponent<DialogReadyConfirm>() == null)
         Boot.Run("tap ItemLevel(Clone)#" + idx, "wait 1");

@@ -14,14 +14,6 @@ namespace Game.Tests
   {
     // ---- the way in
 
-    /// <summary>The in-fight hints (their own issue) that pause the fight: this player has seen them.</summary>
-    static readonly string[] SeenHints = {
-      "Tutorial_DialDrag_B2", "Tutorial_DialDrag_B3", "Tutorial_Crit", "Tutorial_CritBigWave", "Tutorial_RushBigWave",
-      "Tutorial_RushCrit", "Tutorial_PickMorale", "Tutorial_LevelupBall", "Tutorial_BallLevelupAll", "Tutorial_VehicleSkill",
-      "Tutorial_HitBlocker", "Tutorial_SpawnDoor", "Tutorial_AmorBreak", "Tutorial_Dizzy", "Tutorial_CorpsExplode",
-      "Tutorial_Crazy", "Tutorial_Stone", "Tutorial_Loot_Energy", "Tutorial_Loot_Blood", "Tutorial_Loot_Accel",
-      "Tutorial_Loot_Morale", "Tutorial_Loot_MoraleStatic" };
-
     /// <summary>Runs frames until the condition holds (at most the given game seconds).</summary>
     static void Until(Func<bool> done, float seconds = 30f)
     {
@@ -49,8 +41,7 @@ namespace Game.Tests
       p.Username = "Tester";
       PlayerPrefs.SetInt("Turtorial_Overture", 1);
       p.ResetRevStrTime();
-      foreach (string t in SeenHints)
-        PlayerPrefs.SetInt(t, 1);
+      Boot.NoHints();
       if (setup != null) setup(p);
       p.CacheSave();
       Boot.Start();
@@ -73,8 +64,7 @@ namespace Game.Tests
     {
       Boot.NewSave();
       Boot.Start();
-      foreach (string t in SeenHints)
-        PlayerPrefs.SetInt(t, 1);
+      Boot.NoHints();
       Boot.Run("tap UIBtnMsgPlay", "wait 1");
       PlayerInfo p = PlayerInfo.Instance;
       p.CurCity = WorldDB.Instance.FindCityByKey(city);
