@@ -79,9 +79,15 @@ public class ExtAllKill : ExtBase
 
   void OnKillCreature(Bullet blt, GameObject obj)
   {
-    if (Vehicle.Instance != null && blt.Shooter == Vehicle.Instance.gameObject && obj.GetComponent<Monster>() != null)
+    if (Vehicle.Instance != null && blt.Shooter == Vehicle.Instance.gameObject && obj.GetComponent<Monster>() != null && Counts(blt))
     {
       KillCount++ ;
     }
+  }
+
+  // Which of the vehicle's bullets count: all of them here.
+  protected virtual bool Counts(Bullet blt)
+  {
+    return true ;
   }
 }
