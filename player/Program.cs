@@ -147,6 +147,20 @@ namespace Player
             return RunFrames(FramesAfterCommand);
           }
 
+        case "type":
+          {
+            // type NAME TEXT: the text that the phone's keyboard would put in the named field's UIInput.
+            GameObject go = w.Length < 3 ? null : View.Find(w[1]);
+            UIInput field = go == null ? null : go.GetComponentInChildren<UIInput>();
+            if (field == null)
+            {
+              Console.WriteLine("error: no active text field " + (w.Length < 2 ? "" : w[1]) + " (type NAME TEXT)");
+              return true;
+            }
+            field.text = rest.Substring(w[1].Length).Trim();
+            return RunFrames(FramesAfterCommand);
+          }
+
         case "drag":
           {
             float dx, dy;
@@ -168,7 +182,7 @@ namespace Player
           }
 
         default:
-          Console.WriteLine("error: unknown command " + w[0] + " (tap NAME, drag NAME DX DY, key escape, wait SECONDS, screen, tree, quit)");
+          Console.WriteLine("error: unknown command " + w[0] + " (tap NAME, drag NAME DX DY, type NAME TEXT, key escape, wait SECONDS, screen, tree, quit)");
           return true;
       }
     }
