@@ -337,6 +337,8 @@ namespace Game.Tests
       Assert.True(P.IsUserRegist);                            // the server's answer
       Assert.Null(Boot.Find("UI_MakeName(Clone)"));
       Assert.True(Common.Instance.Mask.gameObject.activeSelf);   // Tutorial_TakeCSG points at Peach Garden
+      Boot.Run("tap Peach Garden", "wait 2", "tap UIBtnMsgWorld", "wait 2");  // back on the map: the merchant
+      Assert.Equal(Localization.instance.Get("Tutorial_ViewMerchant"), Common.Instance.Mask.UILabelMsgBox.text);
     }
 
     // 9. Daily reset and the clock
