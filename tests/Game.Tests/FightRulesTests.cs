@@ -415,6 +415,19 @@ namespace Game.Tests
       Assert.True(ext.IsSucc());
     }
 
+    [Fact]
+    public void EveryLevelThatAsksForMoraleDropsEnoughOfIt()
+    {
+      Training();
+      foreach (WorldDB.CityInfo c in WorldDB.Instance.Cities)
+        foreach (WorldDB.LevelInfo l in c.Levels)
+          foreach (WorldDB.Ext e in (l.Exts ?? new WorldDB.Ext[0]).Where(e => e.ET == WorldDB.ExtType.GetMorale))
+          {
+            GameObject field = (GameObject)Resources.Load("Field/" + c.Key + "/" + l.Key);
+            Assert.True(field.GetComponentsInChildren<Puppet>().Count(p => p.Loot == LooterSign.LootType.Morale) >= e.Param0, c.Key + "/" + l.Key);
+          }
+    }
+
     /// <summary>Issue 2: ExtAllStar reads CurItemBalls.Count and tells item balls by Ball.BallMode.Item.</summary>
     [Fact]
     public void AllStarNeedsKillsWithEachOfTheThreeItemBalls()
