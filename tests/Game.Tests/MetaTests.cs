@@ -156,6 +156,17 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void TheDailyPurchaseMissionCountsItsStoreProduct()
+    {
+      World();
+      P.CP = 60;
+      Boot.Run("tap UIBtnMsgGP", "wait 1", "tap UIBtnMsgBuy#1", "wait 1");   // the gold tab: ZM_GP_1, 60 gems
+
+      Assert.Equal(85000, P.GP);
+      Assert.Equal(1, P.MissionInfos["DayBuyGoods"].Progress);
+    }
+
+    [Fact]
     public void TakenRepeatMissionIsReissuedAndDayMissionWaitsForTheNextDay()
     {
       World();
