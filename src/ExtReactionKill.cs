@@ -80,16 +80,24 @@ public class ExtReactionKill : ExtBase
     {
       if (obj.GetComponent<Monster>() != null)
       {
-        if (Vehicle.Instance.PrefabBulletFight != null)
+        if (Counts(blt))
         {
-          // Name matching relies on the spawned bullet's name containing the prefab's name, as
-          // clones from Instantiate do.
-          if (blt.name.Contains(Vehicle.Instance.PrefabBulletFight.name) == true)
-          {
-            KillCount++ ;
-          }
+          KillCount++ ;
         }
       }
     }
+  }
+
+  // Which of the vehicle's bullets count: here the reaction attack's (ExtAllKill and ExtAidKill
+  // count others).
+  protected virtual bool Counts(Bullet blt)
+  {
+    if (Vehicle.Instance.PrefabBulletFight != null)
+    {
+      // Name matching relies on the spawned bullet's name containing the prefab's name, as
+      // clones from Instantiate do.
+      return blt.name.Contains(Vehicle.Instance.PrefabBulletFight.name) ;
+    }
+    return false ;
   }
 }
