@@ -135,6 +135,12 @@ namespace Player
             return RunFrames(FramesAfterCommand);
           }
 
+        case "pause":
+          // the phone's home button and back to the app
+          Guard(() => Host.ApplicationPause(true));
+          Guard(() => Host.ApplicationPause(false));
+          return RunFrames(FramesAfterCommand);
+
         case "tap":
           {
             GameObject go = View.Find(rest);
@@ -182,7 +188,7 @@ namespace Player
           }
 
         default:
-          Console.WriteLine("error: unknown command " + w[0] + " (tap NAME, drag NAME DX DY, type NAME TEXT, key escape, wait SECONDS, screen, tree, quit)");
+          Console.WriteLine("error: unknown command " + w[0] + " (tap NAME, drag NAME DX DY, type NAME TEXT, key escape, pause, wait SECONDS, screen, tree, quit)");
           return true;
       }
     }

@@ -378,7 +378,7 @@ public class Common : MonoBehaviour
           int lifetime = PlayerInfo.Instance.GetVehicleRetrieveLifeTime( vi.Key );
           if( vi.LifeRevCounter >= lifetime )
           {
-            int nCnt = (int)Mathf.Ceil( (float)vi.LifeRevCounter / (float)lifetime );
+            int nCnt = (int)Mathf.Floor( (float)vi.LifeRevCounter / (float)lifetime );
             int nTime = vi.LifeRevCounter % lifetime;
             if( (nCnt + vi.LifeCount) >= 5 )
             {

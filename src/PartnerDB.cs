@@ -149,8 +149,9 @@ public class PartnerDB : MonoBehaviour
 		
 		List<string> rets = new List<string>();
 		
-		// Empty string when no owned ball was found.
-		rets.Add(minKey);
+		// The owned ball comes first, when the camp has one.
+		if(minKey != string.Empty)
+			rets.Add(minKey);
 		
 		// Wraps with modulo so each collected key is used at most once.
 		for(int i=idx; i<idx+keys.Count; i++)

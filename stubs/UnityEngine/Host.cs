@@ -56,6 +56,12 @@ namespace UnityEngine
       Input.Press(k);
     }
 
+    // The app goes to the background (true) or comes back (false): OnApplicationPause to every active script.
+    public static void ApplicationPause(bool pause)
+    {
+      Engine.SendToAll("OnApplicationPause", pause, true);
+    }
+
     public static IEnumerable<GameObject> SceneObjects
     {
       get

@@ -138,6 +138,7 @@ namespace Game.Tests
       Assert.Equal(FightGenerator.Result.Loss, RunToOver());
       Assert.Equal(Creature.State.Dead, Vehicle.Instance.Crt.CurState);
       Assert.NotNull(Boot.Find("MsgBoxLoss(Clone)"));
+      Assert.Equal("Defeat", Boot.Find("MsgBoxLoss(Clone)/UILabelTitle").GetComponent<UILabel>().text);
       Assert.NotNull(Boot.Find("LifeExpend(Clone)"));
       Assert.Equal(lives - 1, p.VehicleInfos[p.CurVehicle].LifeCount);
       Assert.Equal(0, p.GetLevelClearMask("DJS", "01"));

@@ -94,6 +94,34 @@ namespace Game.Tests
       Assert.Equal("04", P.CurLevel.Key);
     }
 
+    [Fact]
+    public void AFirstHerosPowerUpWithoutTokensPointsToALevelRightAfterPeachGarden03()
+    {
+      SavedPlayer(p => p.SetStuffCount("CurveMulti", 0, 0));
+      P.ClearInfos.RemoveAll(c => c.CityKey == "THD" && string.CompareOrdinal(c.LevelKey, "03") > 0);   // just past 03
+      Boot.Run("tap UIBtnMsgHero", "tap AnchorGEN_4/BallGrowNode(Clone)", "tap UIBtnMsgPower", "tap UIBtnMsgCollect", "wait 1");   // Ma Chao
+      Assert.Equal("THD", P.CurCity.Key);
+      Assert.True(string.CompareOrdinal(P.CurLevel.Key, "04") <= 0, P.CurLevel.Key);
+    }
+
+    [Fact]
+    public void EveryHerosTokensDropByTheLevelThatGivesTheHero()
+    {
+      SavedPlayer();
+      P.ClearInfos.Clear();
+      foreach (WorldDB.CityInfo city in WorldDB.Instance.Cities)
+        foreach (WorldDB.LevelInfo level in city.Levels)
+        {
+          P.AddLevelClearInfo(city.Key, level.Key, 1);
+          foreach (var kvp in LocalDataProvoider.HeroUnlockInfos)
+            if (kvp.Value.City == city.Key && kvp.Value.Level == level.Key)
+              Assert.True(WorldDB.Instance.FindUnlockLevelByStuff(kvp.Key) != null, kvp.Key);
+          if (city.Key == "THD" && level.Key == "03")   // the hero screen opens on the first three heroes
+            foreach (string first in new[] { "CurveArea", "LineMulti", "CurveMulti" })
+              Assert.True(WorldDB.Instance.FindUnlockLevelByStuff(first) != null, first);
+        }
+    }
+
     // ---- 2. combine MB stones
 
     [Fact]
@@ -234,6 +262,15 @@ namespace Game.Tests
       Assert.Equal(5, P.VehicleInfos["HX"].LifeCount);
       Assert.True(P.VehicleInfos["HX"].LifeRevCounter < 60);   // full: the counter starts again
       Assert.Equal(5, Save().CacheGetInt("Vehicle_HX_Life", 0));
+    }
+
+    [Fact]
+    public void ALifeComesBackForEachWholeIntervalAndTheRestIsKept()
+    {
+      SavedPlayer(p => { p.SetVehicleLife("HX", 3); p.UpdateVehicleLifeRevTS("HX", 450); });   // HX: a life every 300 s
+      Boot.Run("wait 2");
+      Assert.Equal(4, P.VehicleInfos["HX"].LifeCount);
+      Assert.InRange(P.VehicleInfos["HX"].LifeRevCounter, 150, 200);
     }
 
     [Fact]

@@ -1,7 +1,10 @@
 // The meta game (issue 8): store, merchant, missions, achievements, gambles, the bars, tutorials,
 // naming, the daily reset and clock, options, the back key, share and analytics.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -56,6 +59,18 @@ namespace Game.Tests
       Assert.Equal(9, P.GetStuffCount(VehicleDB.StuffKey + "_2"));
       Assert.NotNull(Boot.Find("DialogMissionListTake(Clone)"));
       Assert.Contains("GA.Buy(ZM_STG_1,1,288)", Umeng.CallLog.Lines);
+    }
+
+    [Fact]
+    public void ACampsHeroBagGivesThatCampsHeroesTheirTokens()
+    {
+      World();
+      P.CP = 300;
+      Boot.Run("tap UIBtnMsgMore", "tap UIBtnMsgStore", "wait 1", "tap UIBtnMsgBuy#4", "wait 1");   // ZM_STB_U: STB_U_2+9, no Wu hero owned yet
+
+      Assert.Equal(12, P.CP);
+      Assert.Equal(9, PartnerDB.Instance.Partners.Where(h => h.Camp == "U").Sum(h => P.GetStuffCount(h.BallKey + "_2")));
+      Assert.DoesNotContain(Boot.Find("DialogMissionListTake(Clone)").GetComponentsInChildren<UILabel>(), l => l.text.Contains("Stuff_"));
     }
 
     [Fact]
@@ -391,6 +406,26 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void BothLanguageTablesHoldEveryKeyTheScreensBuild()
+    {
+      World();
+      Func<string, HashSet<string>> table = lang => new HashSet<string>(File.ReadAllLines(Path.Combine(PrefabLoader.Root, "Localization", lang + ".txt"))
+        .Where(l => l.Contains("=")).Select(l => l.Split('=')[0].Trim()));
+      HashSet<string> en = table("English"), zh = table("Chinese");
+      Assert.Empty(en.Except(zh));
+      Assert.Empty(zh.Except(en));
+
+      var built = Enum.GetNames(typeof(WorldDB.ExtType)).Select(e => "Ext" + e)
+        .Concat(Enum.GetNames(typeof(WorldDB.LevelMode)).Select(m => "Fight_RQ_" + m))
+        .Concat(AideDB.Instance.Aides.SelectMany(a => new[] { "Aide_Desc_" + a.Key, "Aide_Skill_" + a.Key }))
+        .Concat(AchieveManager.Instance.GetComponentsInChildren<AchieveBase>().Select(a => a.Key + "_Desc"))
+        .Concat(PartnerDB.Instance.Partners.Select(h => "Camp_" + h.Camp))
+        .Concat(Directory.GetFiles(PrefabLoader.Root, "*.json", SearchOption.AllDirectories)   // the views' UILocalize keys
+          .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"UILocalize\", \"key\": \"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value)));
+      Assert.Empty(built.Where(k => !en.Contains(k)));
+    }
+
+    [Fact]
     public void ResetKeepsOnlyTheBoughtGemsAndGoesBackToTheTitle()
     {
       World();
@@ -464,10 +499,8 @@ namespace Game.Tests
       Umeng.CallLog.Lines.Clear();
       World();
       Assert.Contains("StartWithAppKeyAndChannelId(YOUR_UMENG_APP_KEY,Android)", Umeng.CallLog.Lines);
-      GameObject common = Common.Instance.gameObject;
       Umeng.CallLog.Lines.Clear();
-      common.SendMessage("OnApplicationPause", true, SendMessageOptions.DontRequireReceiver);
-      common.SendMessage("OnApplicationPause", false, SendMessageOptions.DontRequireReceiver);
+      Boot.Run("pause");   // the phone's home button and back: the engine tells every script
       Application.Quit();
       Assert.Equal(new[] { "onPause", "onResume(YOUR_UMENG_APP_KEY,Android)", "onKillProcess" }, Umeng.CallLog.Lines);
     }
