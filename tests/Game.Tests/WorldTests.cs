@@ -422,7 +422,7 @@ namespace Game.Tests
       OnMap("XL/Boss");
       PlayerInfo.Instance.CP = 50;
       int gp = PlayerInfo.Instance.GP;
-      Boot.Run("tap UIBtnMsgClick", "tap UIBtnMsgFeed");
+      Boot.Run("tap WorldPet(Clone)", "tap UIBtnMsgFeed");
       Assert.Equal(gp - 1000, PlayerInfo.Instance.GP);
       Assert.Equal(1, PlayerInfo.Instance.PetFeedCount);
       Assert.Null(Boot.Find("UIBtnMsgFeed"));   // one feed a cooldown
@@ -432,7 +432,7 @@ namespace Game.Tests
 
       int reward = PlayerInfo.Instance.GetRewardCSG("XL");
       Assert.True(reward > 0);
-      Boot.Run("tap UI_UnlockPet(Clone)/UIBtnMsgClose", "tap UIBtnMsgClick", "wait 10");
+      Boot.Run("tap UI_UnlockPet(Clone)/UIBtnMsgClose", "tap WorldPet(Clone)", "wait 10");
       Assert.Equal(0, PlayerInfo.Instance.GetRewardCSG("XL"));
       Assert.True(PlayerInfo.Instance.GP >= gp - 1000 + reward);
     }
@@ -441,9 +441,40 @@ namespace Game.Tests
     public void UnlockingThePetShortOfCPOpensTheCPStore()
     {
       OnMap("XL/Boss");
-      Boot.Run("tap UIBtnMsgClick", "tap UIBtnMsgUnlock", "wait 0.5");
+      Boot.Run("tap WorldPet(Clone)", "tap UIBtnMsgUnlock", "wait 0.5");
       Assert.False(PlayerInfo.Instance.PetUnlock);
       Assert.Equal("CP", SceneWorld.Instance.CurContent.GetComponent<DialogStore>().m_cate);
+    }
+
+    // ---- 9b. the stories that end on a map item (Tutorial_HeroDialog) ----
+
+    /// <summary>Relaunches the player named and past the overture (no naming dialog, no overture's
+    /// mask): on the map, the footstep's walk and its story alone.</summary>
+    static void Relaunch()
+    {
+      PlayerInfo.Instance.Username = "Tester";
+      PlayerPrefs.SetInt("Turtorial_Overture", 1);
+      PlayerInfo.Instance.CacheSave();
+      Boot.Start();
+      Boot.Run("tap UIBtnMsgPlay", "wait 5");
+    }
+
+    [Fact]
+    public void TheDragonsAndAHiddenChariotsStoriesEndOnTheirItemWhoseTapFreesTheBackKey()
+    {
+      OnMap("THD/*", "DJS/*", "XL/*");
+      Relaunch();   // the footstep walks to Ye City: the dragon's story
+      Boot.Run("tap UI_HeroDialog(Clone)", "tap WorldPet(Clone)");   // its mask on the pet, whose tap opens its feeding
+      Assert.NotNull(Boot.Find("UI_UnlockPet(Clone)"));
+      Boot.Run("tap UI_UnlockPet(Clone)/UIBtnMsgClose", "key escape");
+      Assert.NotNull(DialogQuit.Instance);
+
+      OnMap("THD/*", "DJS/*", "XL/*", "YC/*");
+      Relaunch();   // to Jieting: the Dragon Cart's hidden chariot
+      Boot.Run("tap UI_HeroDialog(Clone)", "tap UIBtnMsgEtt#1", "wait 1.1");   // its mask on the entrance, whose tap tells its story
+      Assert.Equal(1, PlayerPrefs.GetInt("Secret_Dialog_DL"));
+      Boot.Run("tap UI_HeroDialog(Clone)", "wait 0.5", "key escape", "wait 0.5", "key escape");   // the ready dialog, back to the map, the quit dialog
+      Assert.NotNull(DialogQuit.Instance);
     }
 
     // ---- 10. shortage popups and the spend confirm ----
