@@ -1,5 +1,6 @@
 // FightGenerator, the Fight scene's driver: a level fought from the ready dialog to its result, the
-// end rule of each level mode, the order in which the result is booked, and the intro's training.
+// end rule of each level mode, the order in which the result is booked, the fight's words in the
+// chosen language, and the intro's training.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -268,6 +269,34 @@ namespace Game.Tests
       FieldInfo prev_state = typeof(UI_MsgBoxWin).GetField("m_prev_state", BindingFlags.Instance | BindingFlags.NonPublic);
       Assert.Equal(0, (int)prev_state.GetValue(win));
       Assert.NotEqual(0, PlayerInfo.Instance.GetLevelClearMask("THD", "03"));
+    }
+
+    [Fact]
+    public void InChineseTheFightsObjectivesScreenAndDialogsShowNoPlaceholderAndNoEnglishWord()
+    {
+      StartLevel("THD", "03", p => Localization.instance.currentLanguage = "Chinese");
+      // beside the level's own objectives, every objective view as StarExt builds it
+      foreach (WorldDB.ExtType et in Enum.GetValues(typeof(WorldDB.ExtType)))
+      {
+        GameObject prefab = (GameObject)typeof(StarExt).GetField("Prefab" + et).GetValue(StarExt.Instance);
+        Common.CreateObject(prefab, StarExt.Instance.RootExt[0]).GetComponent<ExtBase>().Create(new WorldDB.Ext { ET = et, Param0 = 9, Param1 = 9 });
+      }
+      string[] english = { "Crit", "Skill", "Pause", "Continue", "Restart", "Exit", "Win", "MVP" };
+      bool mvp = false;
+      Action chinese = () =>
+      {
+        mvp |= Boot.Find("MsgBoxMVP(Clone)") != null;
+        foreach (UILabel l in Host.SceneObjects.SelectMany(go => go.GetComponents<UILabel>()))
+          Assert.True(!l.text.Contains("&") && !english.Contains(l.text), l.name + ": " + l.text);
+      };
+      Boot.Run("tap UIBtnMsgPause", "wait 0.1");
+      Assert.NotNull(FG.MsgBoxPause);
+      chinese();
+      Boot.Run("tap UIBtnMsgContinue");
+      Assert.Equal(FightGenerator.Result.Win, RunToOver(() => { KillMonsters(); chinese(); }));
+      Assert.True(mvp);
+      Assert.NotNull(Boot.Find("MsgBoxWin(Clone)"));
+      chinese();
     }
 
     // ------------------------------------------------------------------ the intro's training fight
