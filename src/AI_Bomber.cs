@@ -26,7 +26,7 @@ public class AI_Bomber : AI_Controller
     }
 
     float dis = Vector3.Distance(Destination, transform.localPosition);
-    if (dis > float.Epsilon)
+    if (dis > float.Epsilon && CurContactBlock == null)
     {
       if (m_crt.CurState != Creature.State.Moving)
       {

@@ -49,7 +49,7 @@ public class AI_HumanForSave : AI_Controller {
 			// Touching the vehicle counts as a rescue and removes the human.
 			FightGenerator.Instance.RescueCount++;
 			DestroyObject(m_crt.gameObject);
-		}else if( Vector3.Distance( Destination, transform.localPosition ) > float.Epsilon){
+		}else if( Vector3.Distance( Destination, transform.localPosition ) > float.Epsilon && CurContactBlock == null){
 			if(m_crt.CurState != Creature.State.Moving){
 				m_crt.MoveTo(Destination);
 			}
