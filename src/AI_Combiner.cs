@@ -42,10 +42,10 @@ public class AI_Combiner : AI_Controller
       {
         Creature self_crt = GetComponent<Creature>();
         EffectCombin comp = self_crt.gameObject.GetComponentInChildren<EffectCombin>();
-        // Pairs only if this unit is still unpaired and the two biases sum to exactly 100, e.g. 30
+        // Pairs only if both units are still unpaired and the two biases sum to exactly 100, e.g. 30
         // and 70. The unit that enters first links both, so the other side sees itself paired and
         // stays non-main.
-        if(comp.OtherCreature==null&&comp.CombinerBias+ec.CombinerBias==100)
+        if(comp.OtherCreature==null&&ec.OtherCreature==null&&comp.CombinerBias+ec.CombinerBias==100)
         {
           comp.OtherCreature = crt;
           ec.OtherCreature = self_crt;
