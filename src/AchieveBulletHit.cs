@@ -108,10 +108,12 @@ public class Achieve_BulletBackHit : AchieveBase
     public override void Active()
     {
         base.Active();
+        Gun.OnStaticShoot += OnGunShoot;
     }
 
     public override void Inactive()
     {
+        Gun.OnStaticShoot -= OnGunShoot;
         base.Inactive();
     }
 
@@ -186,10 +188,12 @@ public class Achieve_BulletBackKill : AchieveBase
     public override void Active()
     {
         base.Active();
+        Bullet.OnStaticKillCreature += OnKillCreature;
     }
 
     public override void Inactive()
     {
+        Bullet.OnStaticKillCreature -= OnKillCreature;
         base.Inactive();
     }
 
