@@ -52,9 +52,9 @@ public class Achieve_VehicleBoost : AchieveBase
             fm_2 = Mathf.Min(fm_1, fm_2);
         }
 
-        // Only an exact match finishes it; ranks of 3, 2, 2 with LevelBoost 2 finish, while 3, 3,
-        // 3 does not.
-        if (fm_2 == LevelBoost && FinishStage != 3)
+        // It finishes once the minimum reaches LevelBoost; ranks of 3, 2, 2 with LevelBoost 2 finish,
+        // as do 3, 3, 3.
+        if (fm_2 >= LevelBoost && FinishStage != 3)
         {
             FinishStage = 3;
         }
