@@ -36,9 +36,10 @@ public class Bhv_AideDialFliker : MonoBehaviour
 		// Runs only when the arrow's z rotation has changed since the last frame.
 		if( Mathf.Abs( DialogAideGain.Instance.RootArrow.transform.localEulerAngles.z - m_angle_prev ) > float.Epsilon )
 		{
-			// A change of sign between the two signed deltas means the marker's angle lies between
-			// the previous and current arrow angles.
-			if( Mathf.Sign( Mathf.DeltaAngle( m_angle_prev, m_angle_self ) ) != Mathf.Sign( Mathf.DeltaAngle( DialogAideGain.Instance.RootArrow.transform.localEulerAngles.z, m_angle_prev ) ) )
+			// A change of sign between the two signed deltas, near the marker, means the marker's angle
+			// lies between the previous and current arrow angles; opposite it, the sign flips too.
+			if( Mathf.Sign( Mathf.DeltaAngle( m_angle_prev, m_angle_self ) ) != Mathf.Sign( Mathf.DeltaAngle( DialogAideGain.Instance.RootArrow.transform.localEulerAngles.z, m_angle_self ) )
+				&& Mathf.Abs( Mathf.DeltaAngle( m_angle_prev, m_angle_self ) ) < 90f )
 			{
 				for( int i = 0; i < Tweeners.Length; ++i )
 				{
