@@ -368,8 +368,8 @@ public class Bullet : MonoBehaviour
 	// 处理爆炸范围
 	private void PickExplosion(out List<GameObject> objs) {
 		float explode_radius = IsPower ? PowerExplodeRangeBias * ExplosionRadius : ExplosionRadius;
-		// Layer mask of all camps except the shooter's. The radius is scaled only for power shots.
-		objs = Field.Instance.OverlapCreature(~(1 << Shooter.GetComponent<Creature>().Camp), (Vector3)transform.localPosition, explode_radius, IgnoreSweet ? 2 : 0);
+		// Layer mask of all camps except the bullet's. The radius is scaled only for power shots.
+		objs = Field.Instance.OverlapCreature(~(1 << Camp), (Vector3)transform.localPosition, explode_radius, IgnoreSweet ? 2 : 0);
 		for (int i = 0; i < objs.Count; i++) {
 			var crtobj = objs[i];
 			var dir = ((Vector3)crtobj.transform.localPosition -(Vector3) transform.localPosition).normalized;
@@ -456,7 +456,7 @@ public class Bullet : MonoBehaviour
 
 
 	private void OnEffectCreatureDead(Creature crt_dead) {
-		if (Shooter != null)
+		if (Shooter != null && Shooter.GetComponent<Creature>() != null)
 			Shooter.GetComponent<Creature>().NotifyKillCreature(crt_dead);
 
 		if (OnKillCreature != null)
