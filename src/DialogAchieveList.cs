@@ -87,7 +87,7 @@ public class DialogAchieveList : DialogBase
 		{
 			// Only the current page and its immediate neighbours stay active. A category with no
 			// achievements leaves a null slot here.
-			m_pages[i].gameObject.SetActive( Mathf.Abs( -DragSnap.SnapGridCurX - i ) < 2 );
+			if( m_pages[i] != null ) m_pages[i].gameObject.SetActive( Mathf.Abs( -DragSnap.SnapGridCurX - i ) < 2 );
 		}
 
         UIBtnMsgPrev.gameObject.SetActive(   DragSnap.SnapGridCurX < DragSnap.SnapGridMaxX );
@@ -131,7 +131,7 @@ public class DialogAchieveList : DialogBase
 		// after it light the next hint.
 		for( int i = 0; i < -DragSnap.SnapGridCurX; ++i )
 		{
-			if( m_pages[i].HasAnyTake() )
+			if( m_pages[i] != null && m_pages[i].HasAnyTake() )
 			{
 				RootHintPrev.gameObject.SetActive( true );
 				break;
@@ -140,7 +140,7 @@ public class DialogAchieveList : DialogBase
 
 		for( int i = -DragSnap.SnapGridCurX + 1; i < m_pages.Count; ++i )
 		{
-			if( m_pages[i].HasAnyTake() )
+			if( m_pages[i] != null && m_pages[i].HasAnyTake() )
 			{
 				RootHintNext.gameObject.SetActive( true );
 				break;
