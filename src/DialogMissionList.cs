@@ -82,6 +82,7 @@ public class DialogMissionList : DialogBase
 
         foreach (DialogMissionListItem item in m_items)
         {
+            item.OnLeaveFinish = null;
             item.Leave();
         }
         // Only the first item's leave callback triggers the rebuild, since all items leave
@@ -108,6 +109,8 @@ public class DialogMissionList : DialogBase
     private void OnItemTakeLeaveFinish(DialogMissionListItem item)
     {
         item.OnLeaveFinish = null;
+        if (!m_items.Contains(item))
+            return;
         // Repeat rows and Exp rows with a follow-up mission are replaced in place; others are
         // removed and the list closes up.
         if (m_cate == "Repeat" || (m_cate == "Exp" && item.Proto.NextMission != string.Empty))
