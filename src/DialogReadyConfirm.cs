@@ -655,6 +655,12 @@ public class DialogReadyConfirm : DialogBase
 	
 	private void OnHidensFinish( UITweener tween )
 	{
+		if( null == m_select_ball )
+		{
+			tween.onFinished = null;
+			return;
+		}
+		
 		// check lock
 		RootTipLock.gameObject.SetActive( PlayerInfo.Instance.GetLevelClearMask( PlayerInfo.Instance.CurCity.Key, PlayerInfo.Instance.CurLevel.Key ) == 0 );
 		
@@ -691,8 +697,8 @@ public class DialogReadyConfirm : DialogBase
 			var canShow = true;
 			foreach( var spBall in m_balls )
 			{
-				// If the selection is cleared before the tween ends, m_select_ball is null here
-				// and this throws.
+				// If the selection is cleared before the tween ends, the method returns early
+				// above, so m_select_ball is set here.
 				if( spBall.BMode == m_select_ball.BMode && spBall.BallSubType == ball_idx )
 				{
 					canShow = false;
