@@ -42,8 +42,10 @@ public class EffectCastBoost : Effect {
     {
         if (Caster != null)
         {
-            // Only the event handler is removed here; the two modifier handles stay on the caster.
+            // The event handler and the two modifiers are removed.
             Caster.Skills[SkillIndex].OnCastSkill -= OnCastSkill;
+            Caster.AttribModifierCastSpeedBias.Remove(m_handle_speed);
+            Caster.Skills[SkillIndex].AttribModifierCD.Remove(m_handle_cd);
         }
 
         base.Inactive();
