@@ -43,6 +43,11 @@ public class EffectCastDamageConvert : Effect {
             Target.Skills[SkillIndex].OnPreCastSkill -= OnPreCast;
             Target.Skills[SkillIndex].OnCastOver -= OnCastOver;
             Target.OnTakeDamage -= OnTakeDamage;
+            if (m_is_trigger)
+            {
+                m_is_trigger = false;
+                Target.AttribModifierAP.Remove(m_handle);
+            }
         }
         base.Inactive();
     }
@@ -51,8 +56,8 @@ public class EffectCastDamageConvert : Effect {
     {
         m_is_trigger = true;
         m_damage_counter = 0.0f;
-        // Each cast adds a new modifier that OnCastOver removes, so a pre-cast always needs a
-        // matching cast-over.
+        // Each cast adds a new modifier that OnCastOver removes, or Inactive if the effect ends
+        // mid-cast.
         m_handle = Target.AttribModifierAP.AddMul(1.0f);
     }
 
