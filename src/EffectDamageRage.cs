@@ -49,6 +49,12 @@ public class EffectDamageRage : Effect
             Caster.OnTakeDamage -= OnBeHit;
         }
 
+        if (m_is_enter)
+        {
+            m_last_counter = 0f;
+            LeaveRage();
+        }
+
         base.Inactive();
     }
 
