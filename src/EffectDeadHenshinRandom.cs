@@ -92,7 +92,20 @@ public class EffectDeadHenshinRandom : Effect
         // All enum values are picked uniformly, including the ones listed out of order at the end.
         int length = System.Enum.GetValues(typeof(HenshinType)).Length;
         string str = string.Empty;
-        // Loops until an unlocked type is drawn; with none unlocked it never exits.
+        bool anyUnlocked = false;
+        foreach (HenshinType t in System.Enum.GetValues(typeof(HenshinType)))
+        {
+            if (PlayerInfo.Instance.UnlockMonsterInfos.ContainsKey(t.ToString()))
+            {
+                anyUnlocked = true;
+                break;
+            }
+        }
+        if (!anyUnlocked)
+        {
+            return;
+        }
+        // Loops until an unlocked type is drawn; at least one is unlocked by this point.
         while (str == string.Empty)
         {
             HenshinType type = (HenshinType)Random.Range(0, length);
