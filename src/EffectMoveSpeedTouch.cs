@@ -44,7 +44,7 @@ public class EffectMoveSpeedTouch : Effect
             Monster m2 = Caster.GetComponent<Monster>();
             // A touch only counts when both creatures are monsters and their proto keys differ, so
             // creatures of the same type never spread the effect to each other.
-            if(m1 != null && m1.Proto.Key != m2.Proto.Key)
+            if(m1 != null && m2 != null && m1.Proto.Key != m2.Proto.Key)
             {
                 if (crt.Camp == Caster.Camp && UnityEngine.Random.Range(0f, 1f) < TouchProbability)
                 {
