@@ -69,7 +69,7 @@ public class EffectRangeHealth : Effect
             {
                 if (t.parent == crt.Handle.gameObject.transform)
                 {
-                    if (t.name.Contains(FX_Target.name))
+                    if (FX_Target != null && t.name.Contains(FX_Target.name))
                     {
                         same = true;
                         break;
