@@ -461,6 +461,10 @@ public class Pet : MonoBehaviour
 		}
 		else
 		{
+			if(m_state == State.Run && m_target_city != string.Empty)
+			{
+				return;
+			}
 			NextTarget();
 			// If a city with a reward was found, the pet runs to it; otherwise it flies and shows
 			// a message for 4 seconds.
