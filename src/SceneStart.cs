@@ -145,9 +145,9 @@ public class SceneStart : MonoBehaviour
     {
         if (HTTPServer.Instance != null)
         {
-            // Ordinal string compare: a local version below the server one shows the update box
+            // Numeric per-part version compare: a local version below the server one shows the update box
             // and blocks entry.
-            if (string.Compare(HTTPServer.GAME_VERSION, HTTPServer.GAME_CUR_VERSION) < 0)
+            if (CompareVersion(HTTPServer.GAME_VERSION, HTTPServer.GAME_CUR_VERSION) < 0)
             {
                 Common.CreateObject(PrefabUpdateBox, CameraHandle.Instance.gameObject);
                 return;
@@ -155,6 +155,22 @@ public class SceneStart : MonoBehaviour
         }
 
         EnterGame();
+    }
+
+    private static int CompareVersion(string a, string b)
+    {
+        if (a == null || b == null) return string.Compare(a, b);
+        string[] pa = a.Split('.');
+        string[] pb = b.Split('.');
+        for (int i = 0; i < Mathf.Max(pa.Length, pb.Length); i++)
+        {
+            string sa = i < pa.Length ? pa[i] : "0";
+            string sb = i < pb.Length ? pb[i] : "0";
+            int na, nb;
+            int c = (int.TryParse(sa, out na) && int.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.CompareOrdinal(sa, sb);
+            if (c != 0) return c;
+        }
+        return 0;
     }
 
     public void EnterGame()
