@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class ShareManager : MonoBehaviour
 {
@@ -30,6 +31,14 @@ public class ShareManager : MonoBehaviour
         img = Application.persistentDataPath + "/sst.bmp";
 
         Debug.Log(img);
+
+        StartCoroutine(ShareAfterCapture(text, img));
+    }
+
+    private IEnumerator ShareAfterCapture(string text, string img)
+    {
+        yield return new WaitForEndOfFrame();
+        yield return null;
 
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");

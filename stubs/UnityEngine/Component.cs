@@ -1,5 +1,6 @@
-// Stands in for the Unity 4 engine: Component, Behaviour, MonoBehaviour.
+// Stands in for the Unity 4 engine: Component, Behaviour, MonoBehaviour and its coroutines.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -78,5 +79,51 @@ namespace UnityEngine
 
   public class MonoBehaviour : Behaviour
   {
+    // The routine runs to its first yield at once, then on from there each frame (see Coroutine).
+    public Coroutine StartCoroutine(IEnumerator routine)
+    {
+      Coroutine co = new Coroutine(this, routine);
+      Engine.StartCoroutine(co);
+      return co;
+    }
+  }
+
+  public class YieldInstruction
+  {
+  }
+
+  public sealed class WaitForEndOfFrame : YieldInstruction
+  {
+  }
+
+  // A yield of WaitForEndOfFrame resumes at the end of the frame, any other yield after the next Update.
+  public sealed class Coroutine : YieldInstruction
+  {
+    internal readonly MonoBehaviour m_owner;
+    internal readonly IEnumerator m_routine;
+    internal bool m_at_end_of_frame;
+
+    internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+    {
+      m_owner = owner;
+      m_routine = routine;
+    }
+
+    // Runs to the next yield; false once the routine has ended or thrown.
+    internal bool Step()
+    {
+      bool more;
+      try
+      {
+        more = m_routine.MoveNext();
+      }
+      catch (Exception e)
+      {
+        Engine.ReportException(e, m_owner, "coroutine");
+        return false;
+      }
+      m_at_end_of_frame = more && m_routine.Current is WaitForEndOfFrame;
+      return more;
+    }
   }
 }

@@ -297,6 +297,24 @@ namespace UnityEngine
       }
     }
 
+    // ---------------------------------------------------------------- coroutines
+    private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
+
+    internal static void StartCoroutine(Coroutine co)
+    {
+      if (co.Step()) s_coroutines.Add(co);
+    }
+
+    // Steps the routines that wait for this point of the frame; as in Unity 4, a routine stops with its object.
+    internal static void RunCoroutines(bool end_of_frame)
+    {
+      foreach (Coroutine co in s_coroutines.ToArray())
+      {
+        if (co.m_at_end_of_frame != end_of_frame) continue;
+        if (co.m_owner.m_destroyed || !co.m_owner.m_go.activeInHierarchy || !co.Step()) s_coroutines.Remove(co);
+      }
+    }
+
     // ---------------------------------------------------------------- destroy
     private static bool IsAssetObject(Object o)
     {
@@ -502,6 +520,7 @@ namespace UnityEngine
       s_pending_start.Clear();
       s_destroy_queue.Clear();
       s_timed_destroy.Clear();
+      s_coroutines.Clear();
       s_scenes.Clear();
       s_scene_names.Clear();
       s_pending_level = null;

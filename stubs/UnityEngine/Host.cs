@@ -22,7 +22,7 @@ namespace UnityEngine
 
     public static float RealTime { get { return Time.s_real; } }
 
-    // One frame: starts, Update, LateUpdate, triggers, end-of-frame destroys, pending level load.
+    // One frame: starts, Update, coroutines, LateUpdate, triggers, end-of-frame coroutines and destroys, pending level load.
     public static void Frame(float dt)
     {
       if (dt < 0f) dt = 0f;
@@ -36,11 +36,13 @@ namespace UnityEngine
       {
         Engine.RunStarts();
         Engine.RunPhase("Update");
+        Engine.RunCoroutines(false);
         AudioSource.TickAll(dt);
         Engine.RunPhase("LateUpdate");
         // as in Unity, an object made this frame has had Start before its first trigger message
         Engine.RunStarts();
         Physics.Step();
+        Engine.RunCoroutines(true);
         Engine.EndOfFrameDestroy();
         Engine.LoadPendingLevel();
       }

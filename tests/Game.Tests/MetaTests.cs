@@ -481,6 +481,7 @@ namespace Game.Tests
     {
       World();
       ShareManager.Instance.SubmitShare("Achieve_Item", "text", "img");
+      Boot.Run("wait 0.1");   // the screenshot is written at the frame's end, and shared after it
       Assert.False(P.HasShareFlag("Achieve_Item"));
       Assert.Equal(10000, P.GP);
       Assert.Equal("Not shared.", Text("UILabelMsg"));
