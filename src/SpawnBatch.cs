@@ -201,7 +201,8 @@ public class SpawnBatch : MonoBehaviour {
 							}else {
 								ctt = rc[Random.Range(0, rc.Count)];
 							}
-							can_refresh_crt_map[ppt.PrefabCreature.name] = ctt;
+							if(ctt != Puppet.CreatureType.None)
+								can_refresh_crt_map[ppt.PrefabCreature.name] = ctt;
 							//del
 							for(int k = 0; k < rc.Count; k++) {
 								if(rc[k] == ctt) {
@@ -244,7 +245,9 @@ public class SpawnBatch : MonoBehaviour {
 			max_height = Mathf.Max(max_height, c.transform.localPosition.y);
 		}
 		// Example: ShurnkHeight 300 and tallest puppet at y=600 give a bias of 0.5. A batch whose
-		// highest puppet sits at y=0 divides by zero.
+		// highest puppet sits at y=0 is left unscaled.
+		if(max_height == 0.0f)
+			return 1.0f;
 		return this.ShurnkHeight / max_height;
 	}
 	Puppet.CreatureType GetRandomSortCrt(List<Puppet.CreatureType>[] crts) {
@@ -254,7 +257,7 @@ public class SpawnBatch : MonoBehaviour {
 		pi = pi - (int)pi > Random.Range(0.0f, 1.0f) ? pi : pi - 1;
 		int idx = (int)Mathf.Clamp(pi, 0, 2);
 		// Falls back to a neighbouring level when the chosen bucket is empty; if all three are
-		// empty, the indexing below throws.
+		// empty, None is returned.
 		if(crts[idx].Count == 0) {
 			if(idx == 0) {
 				idx = crts[1].Count != 0 ? 1 : 2;
@@ -264,6 +267,8 @@ public class SpawnBatch : MonoBehaviour {
 				idx = crts[1].Count != 0 ? 1 : 0;
 			}
 		}
+		if(crts[idx].Count == 0)
+			return Puppet.CreatureType.None;
 		return crts[idx][Random.Range(0, crts[idx].Count)];
 	}
 	static int SortCrtByLevel(Puppet.CreatureType ct0, Puppet.CreatureType ct1) {
