@@ -99,7 +99,7 @@ public class Tutorial_PickMorale : TutorialBase
 	
 	void OnBatchStart(SpawnBatch sb)
 	{
-		if(PlayerInfo.Instance.CurLevel.Parent.Key == "THD" && PlayerInfo.Instance.CurLevel.Key == "03" && sb == SpawnPoint.Instance.Batches[1])
+		if(PlayerPrefs.GetInt("Tutorial_RushCrit", 0) == 0 && PlayerInfo.Instance.CurLevel.Parent.Key == "THD" && PlayerInfo.Instance.CurLevel.Key == "03" && sb == SpawnPoint.Instance.Batches[1])
 		{
 			m_is_trigger = true;
 		}
@@ -113,7 +113,8 @@ public class Tutorial_PickMorale : TutorialBase
 		{
 			Common.Instance.PauseCounter--;
 			m_is_trigger = false;
-			this.gameObject.SetActive(false);
+			if(PlayerPrefs.GetInt("Tutorial_PickMorale", 0) != 0)
+				this.gameObject.SetActive(false);
 			Vehicle.OnStaticActCritSkill -= OnActCritSkill;
 		}
 	}
