@@ -8,6 +8,8 @@ public class UILabelLanguageScale : MonoBehaviour
     public int ScaleKr;
     public int ScaleEn;
 
+    private readonly System.Collections.Generic.List<UILabel> mHiddenLabels = new System.Collections.Generic.List<UILabel>();
+
     void Start()
     {
         Localization.OnLanguageChange += OnLanChange;
@@ -48,6 +50,11 @@ public class UILabelLanguageScale : MonoBehaviour
         // 缩放
         if (sl > 0)
         {
+            foreach (var h in mHiddenLabels)
+            {
+                if (h != null) h.gameObject.SetActive(true);
+            }
+            mHiddenLabels.Clear();
             foreach (var p in GetComponentsInChildren<UILabel>())
             {
                 p.transform.localScale = new Vector3(sl * Mathf.Sign(p.transform.localScale.x), sl * Mathf.Sign(p.transform.localScale.y), 1);
@@ -57,6 +64,7 @@ public class UILabelLanguageScale : MonoBehaviour
         {
             foreach (var p in GetComponentsInChildren<UILabel>())
             {
+                mHiddenLabels.Add(p);
                 p.gameObject.SetActive(false);
             }
         }
