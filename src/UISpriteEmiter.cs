@@ -52,7 +52,7 @@ public class UISpriteEmiter : MonoBehaviour
     {
         m_members.Clear();
 
-        foreach (var sp in GetComponentsInChildren<UISprite>())
+        foreach (var sp in GetComponentsInChildren<UISprite>(true))
         {
             var m = new Member();
             m.Sprite = sp;

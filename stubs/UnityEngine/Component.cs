@@ -40,6 +40,7 @@ namespace UnityEngine
     public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
     public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
     public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
+    public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
     public Component[] GetComponentsInChildren(Type t) { return m_go.GetComponentsInChildren(t); }
 
     public void SendMessage(string methodName, SendMessageOptions options)

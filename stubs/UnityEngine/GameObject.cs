@@ -133,8 +133,13 @@ namespace UnityEngine
 
     public T[] GetComponentsInChildren<T>()
     {
+      return GetComponentsInChildren<T>(false);
+    }
+
+    public T[] GetComponentsInChildren<T>(bool includeInactive)
+    {
       List<Component> list = new List<Component>();
-      CollectInChildren(this, typeof(T), list);
+      CollectInChildren(this, typeof(T), list, includeInactive);
       T[] r = new T[list.Count];
       for (int i = 0; i < r.Length; i++) r[i] = (T)(object)list[i];
       return r;
@@ -143,7 +148,7 @@ namespace UnityEngine
     public Component[] GetComponentsInChildren(Type type)
     {
       List<Component> list = new List<Component>();
-      CollectInChildren(this, type, list);
+      CollectInChildren(this, type, list, false);
       return list.ToArray();
     }
 
@@ -161,13 +166,13 @@ namespace UnityEngine
       return null;
     }
 
-    internal static void CollectInChildren(GameObject go, Type type, List<Component> list)
+    internal static void CollectInChildren(GameObject go, Type type, List<Component> list, bool includeInactive)
     {
-      if (go.m_destroyed || !go.activeInHierarchy) return;
+      if (go.m_destroyed || !(includeInactive || go.activeInHierarchy)) return;
       foreach (Component c in go.m_components)
         if (!c.m_destroyed && type.IsInstanceOfType(c)) list.Add(c);
       foreach (Transform ch in go.m_transform.m_children)
-        CollectInChildren(ch.m_go, type, list);
+        CollectInChildren(ch.m_go, type, list, includeInactive);
     }
 
     // ---- find ----
