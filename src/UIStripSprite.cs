@@ -89,7 +89,7 @@ public class UIStripSprite : UISprite
         foreach (var node in m_nodes)
         {
             node.CurLife+= Time.deltaTime;
-            if (node.CurLife >= StripLife && m_strip_uv != StripUV.Static )
+            if (node.CurLife >= StripLife)
             {
                 ++iDeadNum;
             }
