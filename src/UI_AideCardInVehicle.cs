@@ -465,8 +465,8 @@ public class UI_AideCardInVehicle : MonoBehaviour
     /// </summary>
     public void SoleInject()
     {
-        // The dictionary indexer throws when the helper has no shard entry at all.
-        if (m_is_injecting || PlayerInfo.Instance.AideSoles[m_aide.Key] == 0)
+        // A helper with no shard entry at all counts as holding no shards.
+        if (m_is_injecting || !PlayerInfo.Instance.AideSoles.ContainsKey(m_aide.Key) || PlayerInfo.Instance.AideSoles[m_aide.Key] == 0)
             return;
 
         RootInjectMask.SetActive(true);
