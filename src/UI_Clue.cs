@@ -101,6 +101,9 @@ public class UI_Clue : DialogBase
     /// </summary>
     void OnClick()
     {
+        if (m_is_flag)
+            return;
+
         Leave();
 
         GameObject go;
