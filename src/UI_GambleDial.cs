@@ -116,7 +116,7 @@ public class UI_GambleDial : DialogBase
         base.Update();
 
         // While waiting, a remaining time of zero switches the dialog back to the playable view.
-        if (RootFinishMsg.activeSelf)
+        if (RootFinishMsg.activeSelf && PlayerInfo.Instance.GambleInfos.ContainsKey(GAMBLE_KEY))
         {
             int t = PlayerInfo.Instance.GambleInfos[GAMBLE_KEY].RemainSec;
             if (t > 0)
@@ -155,7 +155,7 @@ public class UI_GambleDial : DialogBase
             {
                 // Angle 100 gives slice 6. A negative angle gives a negative index, which
                 // GetRewardKey and GetRewardBias wrap.
-                int d_idx = (int)(m_cur_angle / 15);
+                int d_idx = Mathf.FloorToInt(m_cur_angle / 15);
 
                 m_cur_rot_vel = 0;
 
@@ -171,7 +171,7 @@ public class UI_GambleDial : DialogBase
             RootHandleArrow.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, m_cur_angle % 15 * 2);
 
             // One click sound for each slice boundary crossed this frame.
-            if ((int)(last / 15) != (int)(m_cur_angle / 15))
+            if (Mathf.FloorToInt(last / 15) != Mathf.FloorToInt(m_cur_angle / 15))
             {
                 AudioManager.Instance.Play(AudioClipClick);
             }
