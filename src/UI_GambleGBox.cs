@@ -108,7 +108,8 @@ public class UI_GambleGBox : DialogBase
     {
         base.Update();
 
-        if (RootFinishMsg.activeSelf)
+        if (RootFinishMsg.activeSelf &&
+            PlayerInfo.Instance.GambleInfos.ContainsKey(GAMBLE_KEY))
         {
             int t = PlayerInfo.Instance.GambleInfos[GAMBLE_KEY].RemainSec;
             if(t > 0)

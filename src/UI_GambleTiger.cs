@@ -59,7 +59,7 @@ public class UI_GambleTiger : DialogBase
     {
         base.Update();
 
-        if (RootFinishMsg.activeSelf)
+        if (RootFinishMsg.activeSelf && PlayerInfo.Instance.GambleInfos.ContainsKey(GAMBLE_KEY))
         {
             int t = PlayerInfo.Instance.GambleInfos[GAMBLE_KEY].RemainSec;
             if (t > 0)
