@@ -3,10 +3,9 @@ using UnityEngine;
 public class UmengManager : MonoBehaviour {
 	
 	/// <summary>
-	/// Assumes pause and resume callbacks strictly alternate; starting true makes the first
-	/// callback report a pause.
+	/// Last pause state reported by the engine.
 	/// </summary>
-	bool isPause = true;
+	bool isPause = false;
 	
 	void Awake()
 	{
@@ -14,9 +13,9 @@ public class UmengManager : MonoBehaviour {
 		Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
 	}
 	
-	void OnApplicationPause()
+	void OnApplicationPause(bool pauseStatus)
 	{
-		if(isPause)
+		if(pauseStatus)
 		{
 			Umeng.Analytics.onPause();
 		}
@@ -24,7 +23,7 @@ public class UmengManager : MonoBehaviour {
 		{
 			Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
 		}
-		isPause = !isPause;
+		isPause = pauseStatus;
 	}
 	
 	void OnApplicationQuit ()
