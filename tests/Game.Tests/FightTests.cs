@@ -408,6 +408,16 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void PeachGarden03sCritPromptOnceSeenIsNotShownAgainWhileTheMoralePickupHintIsDue()
+    {
+      InFight(p => PlayerPrefs.SetInt("Tutorial_PickMorale", 0), 3);
+      V.Morale = 60f;
+      SpawnPoint.OnStaticBatchStart(SpawnPoint.Instance.Batches[1]);   // its second wave starts
+      Boot.Run("wait 3");
+      Assert.NotEqual(Localization.instance.Get("Tutorial_RushCrit"), Common.Instance.Mask.UILabelMsgBox.text);
+    }
+
+    [Fact]
     public void TheCritButtonDoesNothingBeforeMoraleIsFull()
     {
       InFight();

@@ -255,6 +255,18 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void TheDialSpunUpwardPaysTheSliceUnderTheArrow()
+    {
+      World(() => { Gambles(); P.ActiveVehicle("DL"); P.UpdateVehicleFreeSkillCount("DL", 0); });   // two chariots: neighbouring slices differ
+      Boot.Run("tap ItemScretEttDL/UIBtnMsgEtt", "wait 0.5", "drag UI_GambleDial(Clone) 0 300", "wait 10");
+      UI_GambleDial dial = Boot.Find("UI_GambleDial(Clone)").GetComponent<UI_GambleDial>();
+      float angle = (360f - dial.RootHandleDial.transform.localEulerAngles.z) % 360f;
+      UI_GambleDialPart slice = dial.RootHandleDial.GetComponentsInChildren<UI_GambleDialPart>()[(int)(angle / 15)];
+      Assert.Equal(Math.Min(3, slice.Bias), P.VehicleInfos[slice.Key].FreeSkillCount);
+      Assert.Equal(0, P.VehicleInfos[slice.Key == "HX" ? "DL" : "HX"].FreeSkillCount);
+    }
+
+    [Fact]
     public void TheBoxesPayTheOpenedBox()
     {
       World(Gambles);

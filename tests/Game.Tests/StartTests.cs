@@ -48,6 +48,26 @@ namespace Game.Tests
     }
 
     [Fact]
+    public void ABuildNewerThanTheServersNewestIsNotHeldAtTheTitle()
+    {
+      Boot.NewSave();
+      Boot.Start();
+      string version = HTTPServer.GAME_VERSION;
+      try
+      {
+        HTTPServer.GAME_VERSION = "1.10.0";       // the server still knows 1.9.0 as its newest
+        HTTPServer.GAME_CUR_VERSION = "1.9.0";
+        Boot.Run("tap UIBtnMsgPlay", "wait 2");
+        Assert.NotNull(SceneIntro.Instance);
+      }
+      finally
+      {
+        HTTPServer.GAME_VERSION = version;
+        HTTPServer.GAME_CUR_VERSION = version;
+      }
+    }
+
+    [Fact]
     public void AfterTheTrainingFightTheIntroResumesAndItsLastPageOpensTheMap()
     {
       Boot.NewSave();

@@ -1,5 +1,6 @@
 // World map, cities and levels: the city flow's screens, reached by taps from the world map.
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,12 @@ namespace Game.Tests
       if (SceneWorld.Instance.CurContent.GetComponent<DialogReadyConfirm>() != null)
         Boot.Run("tap UIBtnMsgClose", "wait 0.5");
       Boot.Run("tap ItemLevel(Clone)#" + idx, "wait 1");
+    }
+
+    /// <summary>The exceptions that the game's messages threw since the engine started (Engine.s_exceptions).</summary>
+    static int EngineExceptions()
+    {
+      return (int)typeof(Host).Assembly.GetType("UnityEngine.Engine").GetField("s_exceptions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 
     static T Find<T>(string name) where T : Component
@@ -226,6 +233,19 @@ namespace Game.Tests
       Boot.Run("tap UIBtnMsgStart");
       Assert.Equal(new[] { li.ItemBalls[1], li.ItemBalls[0], li.ItemBalls[2] }, PlayerInfo.Instance.CurItemBalls);
       Assert.Equal(1, PlayerPrefs.GetInt("CacheBalls_THD_04"));
+    }
+
+    [Fact]
+    public void ABallPickedAndPutBackBeforeItsChoicesShowLeavesNoChoices()
+    {
+      OnMap("THD/01", "THD/02", "THD/03");
+      PlayerInfo.Instance.IsBoostHeroUnlock = true;   // a tap on a ball shows the balls it may become
+      Common.Instance.DisableMask();
+      OpenLevel("THD", 4);
+      Boot.Run("tap ReadyBall(Clone)#1", "tap ReadyBall(Clone)#1", "wait 1");   // the choices shown and put away
+      Boot.Run("tap ReadyBall(Clone)#1", "tap ReadyBall(Clone)#1", "wait 1");   // picked and put back before they show
+      Assert.Equal(6, Ready().GetComponentsInChildren<ReadyBall>().Length);
+      Assert.Equal(0, EngineExceptions());
     }
 
     [Fact]
@@ -432,7 +452,9 @@ namespace Game.Tests
 
       int reward = PlayerInfo.Instance.GetRewardCSG("XL");
       Assert.True(reward > 0);
-      Boot.Run("tap UI_UnlockPet(Clone)/UIBtnMsgClose", "tap WorldPet(Clone)", "wait 10");
+      Boot.Run("tap UI_UnlockPet(Clone)/UIBtnMsgClose", "tap WorldPet(Clone)", "wait 0.1", "tap WorldPet(Clone)");
+      Assert.Equal(reward, PlayerInfo.Instance.GetRewardCSG("XL"));   // a tap on the way takes nothing before it arrives
+      Boot.Run("wait 10");
       Assert.Equal(0, PlayerInfo.Instance.GetRewardCSG("XL"));
       Assert.True(PlayerInfo.Instance.GP >= gp - 1000 + reward);
     }
