@@ -45,16 +45,16 @@ public class Achieve_VehicleBoost : AchieveBase
 
         // The minimum over the first three boost ranks; starting at 5 means any rank above 5 is
         // read as 5.
-        int fm_2 = 5;
+        int min_rank = 5;
         for (int i = 0; i < 3; ++i)
         {
-            int fm_1 = PlayerInfo.Instance.VehicleInfos[VehicleKey].BoostRanks[i];
-            fm_2 = Mathf.Min(fm_1, fm_2);
+            int rank = PlayerInfo.Instance.VehicleInfos[VehicleKey].BoostRanks[i];
+            min_rank = Mathf.Min(rank, min_rank);
         }
 
         // It finishes once the minimum reaches LevelBoost; ranks of 3, 2, 2 with LevelBoost 2 finish,
         // as do 3, 3, 3.
-        if (fm_2 >= LevelBoost && FinishStage != 3)
+        if (min_rank >= LevelBoost && FinishStage != 3)
         {
             FinishStage = 3;
         }

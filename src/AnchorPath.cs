@@ -52,28 +52,28 @@ public class AnchorPath
     /// </summary>
     public Vector3 Forward(float distance)
     {
-        int fm_4 = m_current_anchor_idx;
-        float fm_1 = distance + m_current_anchor_offset;
+        int anchor_idx = m_current_anchor_idx;
+        float remain = distance + m_current_anchor_offset;
         
         while (true)
         {
-            if (fm_4 == m_anchors.Length - 1)
+            if (anchor_idx == m_anchors.Length - 1)
             {
                 m_current_anchor_offset = 0;
                 m_current_anchor_idx = (m_anchors.Length - 1);
                 break;
             }
 
-            fm_1 -= Vector3.Distance(m_anchors[fm_4], m_anchors[fm_4 + 1]);
+            remain -= Vector3.Distance(m_anchors[anchor_idx], m_anchors[anchor_idx + 1]);
             // Exactly zero advances to the next anchor rather than staying at the end of this
             // segment.
-            if (fm_1 < 0)
+            if (remain < 0)
             {
-                m_current_anchor_offset = Vector3.Distance(m_anchors[fm_4], m_anchors[fm_4 + 1]) + fm_1;
+                m_current_anchor_offset = Vector3.Distance(m_anchors[anchor_idx], m_anchors[anchor_idx + 1]) + remain;
                 break;
             }
 
-            m_current_anchor_idx = ++fm_4;
+            m_current_anchor_idx = ++anchor_idx;
         }
 
         return Current();

@@ -182,24 +182,24 @@ public class AttribModifier
 
     public float GetAddSum()
     {
-        float fm_2 = 0;
-        foreach (float fm_1 in m_unit_add.Values)
+        float sum = 0;
+        foreach (float add in m_unit_add.Values)
         {
-            fm_2 += fm_1;
+            sum += add;
         }
 
-        return fm_2;
+        return sum;
     }
 
     public float GetMulSum()
     {
-        float fm_2 = 1.0f;
-        foreach (float fm_1 in m_unit_multi.Values)
+        float product = 1.0f;
+        foreach (float mul in m_unit_multi.Values)
         {
-            fm_2 *= fm_1;
+            product *= mul;
         }
 
-        return fm_2;
+        return product;
     }
 
     public bool Has(string k)
@@ -223,13 +223,13 @@ public class AttribModifier
     public void Refresh()
     {
         m_result = m_src;
-        foreach (KeyValuePair<string, float> fm_1 in m_unit_multi)
+        foreach (KeyValuePair<string, float> mul in m_unit_multi)
         {
-            m_result *= fm_1.Value;
+            m_result *= mul.Value;
         }
-        foreach (KeyValuePair<string, float> fm_2 in m_unit_add)
+        foreach (KeyValuePair<string, float> add in m_unit_add)
         {
-            m_result += fm_2.Value;
+            m_result += add.Value;
         }
 
         return ;
@@ -250,13 +250,13 @@ public class AttribModifier
     {
         float ret = src;
 
-        foreach (KeyValuePair<string, float> fm_1 in m_unit_multi)
+        foreach (KeyValuePair<string, float> mul in m_unit_multi)
         {
-            ret *= fm_1.Value;
+            ret *= mul.Value;
         }
-        foreach (KeyValuePair<string, float> fm_2 in m_unit_add)
+        foreach (KeyValuePair<string, float> add in m_unit_add)
         {
-            ret += fm_2.Value;
+            ret += add.Value;
         }
 
         return ret;

@@ -115,9 +115,9 @@ public class AudioManager : MonoBehaviour
         {
             if (value == false)
             {
-                foreach (AudioSource fm_1 in m_srcs)
+                foreach (AudioSource src in m_srcs)
                 {
-                    fm_1.Stop();
+                    src.Stop();
                 }
             }
 
@@ -157,9 +157,9 @@ public class AudioManager : MonoBehaviour
             m_prev_music.clip = AudioClipFight;
             break;
         }
-        AudioSource fm = m_prev_music;
+        AudioSource tmp = m_prev_music;
         m_prev_music = m_curt_music;
-        m_curt_music = fm;
+        m_curt_music = tmp;
         
         m_curt_music.volume = 0;
         m_curt_music.Play();
@@ -174,9 +174,9 @@ public class AudioManager : MonoBehaviour
     {
         if (m_curt_music.isPlaying == true)
         {
-            AudioSource fm = m_prev_music;
+            AudioSource tmp = m_prev_music;
             m_prev_music = m_curt_music;
-            m_curt_music = fm;
+            m_curt_music = tmp;
         }
 
         return ;
@@ -189,15 +189,15 @@ public class AudioManager : MonoBehaviour
             return null;
         }
 
-        AudioSource fm = FindSource(ac, loop, uniq);
-        if (fm != null)
+        AudioSource src = FindSource(ac, loop, uniq);
+        if (src != null)
         {
             // The requested volume is doubled, so a value of 0.5 plays at full volume.
-            fm.volume = volumn * 2;
-            fm.Play();
+            src.volume = volumn * 2;
+            src.Play();
         }
 
-        return fm;
+        return src;
     }
 
     public AudioSource Play(AudioClip ac, bool loop, bool uniq, float volumn, float delay)
@@ -207,14 +207,14 @@ public class AudioManager : MonoBehaviour
             return null;
         }
 
-        AudioSource fm = FindSource(ac, loop, uniq);
-        if (fm != null)
+        AudioSource src = FindSource(ac, loop, uniq);
+        if (src != null)
         {
-            fm.volume = volumn * 2;
-            fm.PlayDelayed(delay);
+            src.volume = volumn * 2;
+            src.PlayDelayed(delay);
         }
 
-        return fm;
+        return src;
     }
 
     /// <summary>
@@ -226,38 +226,38 @@ public class AudioManager : MonoBehaviour
     {
         if (uniq == true)
         {
-            foreach (AudioSource fm_1 in m_srcs)
+            foreach (AudioSource src in m_srcs)
             {
-                if (fm_1.clip == ac)
+                if (src.clip == ac)
                 {
-                    if (fm_1.isPlaying == true)
+                    if (src.isPlaying == true)
                     {
                         return null;
                     }
                     else 
                     {
-                        fm_1.loop = loop;
-                        return fm_1;
+                        src.loop = loop;
+                        return src;
                     }
                 }
             }
         }
 
-        foreach (AudioSource fm_2 in m_srcs)
+        foreach (AudioSource src in m_srcs)
         {
-            if (fm_2.isPlaying == false)
+            if (src.isPlaying == false)
             {
-                fm_2.clip = ac;
-                fm_2.loop = loop;
-                return fm_2;
+                src.clip = ac;
+                src.loop = loop;
+                return src;
             }
         }
 
-        AudioSource fm_3 = gameObject.AddComponent<AudioSource>();
-        fm_3.clip = ac;
-        fm_3.loop = loop;
-        m_srcs.Add(fm_3);
+        AudioSource new_src = gameObject.AddComponent<AudioSource>();
+        new_src.clip = ac;
+        new_src.loop = loop;
+        m_srcs.Add(new_src);
 
-        return fm_3;
+        return new_src;
     }
 }
