@@ -43,15 +43,14 @@ public class FlyEnergy : MonoBehaviour
 		this.m_curt_accel_explode = Vector2.zero;
 		this.m_curt_accel_fly = Vector2.zero;
 		this.m_time = 0f;
-		Vector3 normalized = (this.transform.localPosition - Vehicle.Instance.transform.localPosition).normalized;
-		normalized.z = 0f;
-		Matrix4x4 matrix4x = default(Matrix4x4);
+		Vector3 dir = (this.transform.localPosition - Vehicle.Instance.transform.localPosition).normalized;
+		dir.z = 0f;
+		Matrix4x4 rot = default(Matrix4x4);
 		// Rotates the outward direction by a random angle in [-60, 59] degrees so pickups fan out
 		// instead of leaving in one line.
-		matrix4x.SetTRS(Vector3.zero, Quaternion.Euler(0f, 0f, (float)Random.Range(-60, 60)), Vector3.one);
-		Vector3 v = matrix4x.MultiplyVector(normalized);
-		this.m_cur_vel = v;
-		this.m_cur_vel *= (float)Random.Range(800, 1200);
+		rot.SetTRS(Vector3.zero, Quaternion.Euler(0f, 0f, Random.Range(-60, 60)), Vector3.one);
+		this.m_cur_vel = rot.MultiplyVector(dir);
+		this.m_cur_vel *= Random.Range(800, 1200);
 		// Braking acceleration of four times the launch speed, e.g. 1000 units/s gives 4000
 		// units/s² against the motion.
 		this.m_curt_accel_explode = -this.m_cur_vel * 4f;
@@ -74,9 +73,9 @@ public class FlyEnergy : MonoBehaviour
 		// velocity.
 		this.m_curt_accel_fly = (this.GetTargetPos() - this.transform.localPosition).normalized * 600f;
 		this.m_cur_vel += this.m_curt_accel_fly * Time.deltaTime;
-		Vector3 localPosition = this.transform.localPosition;
-		Vector3 vector = this.transform.localPosition + new Vector3(this.m_cur_vel.x * Time.deltaTime, this.m_cur_vel.y * Time.deltaTime, 0f);
-		this.transform.localPosition = vector;
+		Vector3 prev_pos = this.transform.localPosition;
+		Vector3 new_pos = this.transform.localPosition + new Vector3(this.m_cur_vel.x * Time.deltaTime, this.m_cur_vel.y * Time.deltaTime, 0f);
+		this.transform.localPosition = new_pos;
 		// Arrival counts as dropping below the target's height, not reaching its point, so a
 		// pickup passing beside it still lands.
 		if (this.transform.localPosition.y < this.GetTargetPos().y)
@@ -107,13 +106,13 @@ public class FlyEnergy : MonoBehaviour
 		{
 			// Turns the sprite to face its travel; the angle sign is flipped for rightward motion
 			// because Angle is unsigned.
-			Vector3 normalized2 = (vector - localPosition).normalized;
-			float z = Vector3.Angle(normalized2, Vector3.up);
-			if (normalized2.x > 0f)
+			Vector3 move_dir = (new_pos - prev_pos).normalized;
+			float angle = Vector3.Angle(move_dir, Vector3.up);
+			if (move_dir.x > 0f)
 			{
-				z = -z;
+				angle = -angle;
 			}
-			this.transform.localEulerAngles = new Vector3(0f, 0f, z);
+			this.transform.localEulerAngles = new Vector3(0f, 0f, angle);
 		}
 	}
 

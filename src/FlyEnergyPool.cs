@@ -28,38 +28,38 @@ public class FlyEnergyPool : MonoBehaviour
 	/// </summary>
 	public FlyEnergy Alloc(Vector3 pos, FlyEnergy.FlyType ft, float param, int param_int = -1)
 	{
-		foreach (FlyEnergy current in this.m_members.Values)
+		foreach (FlyEnergy member in this.m_members.Values)
 		{
-			if (!current.gameObject.activeSelf && current.Fly == ft)
+			if (!member.gameObject.activeSelf && member.Fly == ft)
 			{
-				current.gameObject.SetActive(true);
-				current.transform.localPosition = pos;
-				current.Fly = ft;
-				current.Param = param;
-				current.ParamInt = param_int;
+				member.gameObject.SetActive(true);
+				member.transform.localPosition = pos;
+				member.Fly = ft;
+				member.Param = param;
+				member.ParamInt = param_int;
 				// Keeps the existing id so its dictionary key stays valid.
-				current.Create(current.ID);
-				return current;
+				member.Create(member.ID);
+				return member;
 			}
 		}
-		GameObject gameObject = null;
+		GameObject obj = null;
 		if (ft == FlyEnergy.FlyType.Blood)
 		{
-			gameObject = Common.CreateObject(this.PrefabFlyBlood, base.gameObject);
+			obj = Common.CreateObject(this.PrefabFlyBlood, base.gameObject);
 		}
 		else
 		{
-			gameObject = Common.CreateObject(this.PrefabFlyEnergy, base.gameObject);
+			obj = Common.CreateObject(this.PrefabFlyEnergy, base.gameObject);
 		}
-		FlyEnergy component = gameObject.GetComponent<FlyEnergy>();
-		component.transform.localPosition = pos;
-		component.Fly = ft;
-		component.Param = param;
-		component.ParamInt = param_int;
+		FlyEnergy fly_energy = obj.GetComponent<FlyEnergy>();
+		fly_energy.transform.localPosition = pos;
+		fly_energy.Fly = ft;
+		fly_energy.Param = param;
+		fly_energy.ParamInt = param_int;
 		// Pre-increment makes ids start at 1, and the same value becomes the key on the next line.
-		component.Create(++this.m_counter);
-		this.m_members.Add(this.m_counter, component);
-		return component;
+		fly_energy.Create(++this.m_counter);
+		this.m_members.Add(this.m_counter, fly_energy);
+		return fly_energy;
 	}
 
 	/// <summary>

@@ -12,26 +12,26 @@ public class FxBase : MonoBehaviour
 	public void Create()
 	{
 		this.m_counter = 0f;
-		UITweener[] componentsInChildren = base.GetComponentsInChildren<UITweener>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UITweener[] tweeners = base.GetComponentsInChildren<UITweener>();
+		for (int i = 0; i < tweeners.Length; i++)
 		{
-			UITweener uITweener = componentsInChildren[i];
-			uITweener.enabled = true;
-			uITweener.Reset();
-			uITweener.Play(true);
+			UITweener tweener = tweeners[i];
+			tweener.enabled = true;
+			tweener.Reset();
+			tweener.Play(true);
 		}
-		UISpriteAnimation[] componentsInChildren2 = base.GetComponentsInChildren<UISpriteAnimation>();
-		for (int j = 0; j < componentsInChildren2.Length; j++)
+		UISpriteAnimation[] sprite_anims = base.GetComponentsInChildren<UISpriteAnimation>();
+		for (int j = 0; j < sprite_anims.Length; j++)
 		{
-			UISpriteAnimation uISpriteAnimation = componentsInChildren2[j];
-			uISpriteAnimation.Reset();
-			uISpriteAnimation.enabled = true;
+			UISpriteAnimation sprite_anim = sprite_anims[j];
+			sprite_anim.Reset();
+			sprite_anim.enabled = true;
 		}
-		UISpriteEmiter[] componentsInChildren3 = base.GetComponentsInChildren<UISpriteEmiter>();
-		for (int k = 0; k < componentsInChildren3.Length; k++)
+		UISpriteEmiter[] emiters = base.GetComponentsInChildren<UISpriteEmiter>();
+		for (int k = 0; k < emiters.Length; k++)
 		{
-			UISpriteEmiter uISpriteEmiter = componentsInChildren3[k];
-			uISpriteEmiter.Active();
+			UISpriteEmiter emiter = emiters[k];
+			emiter.Active();
 		}
 	}
 

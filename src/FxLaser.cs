@@ -28,20 +28,20 @@ public class FxLaser : MonoBehaviour
 	{
 		if (this.T1 != null)
 		{
-			Vector3 vector = (!(this.T0 != null)) ? this.Pos0 : this.T0.transform.localPosition;
-			Vector3 vector2 = this.T1.transform.localPosition - vector;
-			float z = Vector3.Angle(vector2.normalized, Vector3.up);
-			if (vector2.normalized.x > 0f)
+			Vector3 start_pos = this.T0 == null ? this.Pos0 : this.T0.transform.localPosition;
+			Vector3 delta = this.T1.transform.localPosition - start_pos;
+			float angle = Vector3.Angle(delta.normalized, Vector3.up);
+			if (delta.normalized.x > 0f)
 			{
-				z = -z;
+				angle = -angle;
 			}
-			this.Body.transform.localPosition = vector;
-			this.Body.transform.localEulerAngles = new Vector3(0f, 0f, z);
+			this.Body.transform.localPosition = start_pos;
+			this.Body.transform.localEulerAngles = new Vector3(0f, 0f, angle);
 			// Keeps the scale at least 0.1 so the beam is never scaled to zero when both ends
 			// meet.
-			if (vector2.magnitude > 0.1f)
+			if (delta.magnitude > 0.1f)
 			{
-				this.Body.transform.localScale = new Vector3(1f, vector2.magnitude, 1f);
+				this.Body.transform.localScale = new Vector3(1f, delta.magnitude, 1f);
 			}
 			else
 			{

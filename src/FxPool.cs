@@ -29,37 +29,36 @@ public class FxPool : MonoBehaviour
 		{
 			this.m_members.Add(prefab_fx.name, new List<FxBase>());
 		}
-		FxBase fxBase = null;
+		FxBase fx = null;
 		for (int i = 0; i < this.m_members[prefab_fx.name].Count; i++)
 		{
-			FxBase fxBase2 = this.m_members[prefab_fx.name][i];
+			FxBase pooled = this.m_members[prefab_fx.name][i];
 			// Drops entries whose objects were destroyed along with a former parent.
-			if (fxBase2 == null)
+			if (pooled == null)
 			{
 				this.m_members[prefab_fx.name].RemoveAt(i);
 			}
-			else if (!fxBase2.gameObject.activeSelf)
+			else if (!pooled.gameObject.activeSelf)
 			{
-				fxBase2.gameObject.SetActive(true);
+				pooled.gameObject.SetActive(true);
 				// Reparents under the caller and resets scale and position, because Free moved it
 				// under the pool.
-				fxBase2.transform.parent = parent.transform;
-				fxBase2.transform.localScale = Vector3.one;
-				fxBase2.transform.localPosition = prefab_fx.transform.localPosition;
-				fxBase2.Create();
-				fxBase = fxBase2;
+				pooled.transform.parent = parent.transform;
+				pooled.transform.localScale = Vector3.one;
+				pooled.transform.localPosition = prefab_fx.transform.localPosition;
+				pooled.Create();
+				fx = pooled;
 				break;
 			}
 		}
-		if (fxBase == null)
+		if (fx == null)
 		{
-			GameObject gameObject = Common.CreateObject(prefab_fx, parent);
-			FxBase component = gameObject.GetComponent<FxBase>();
-			component.Create();
-			fxBase = component;
-			this.m_members[prefab_fx.name].Add(fxBase);
+			GameObject obj = Common.CreateObject(prefab_fx, parent);
+			fx = obj.GetComponent<FxBase>();
+			fx.Create();
+			this.m_members[prefab_fx.name].Add(fx);
 		}
-		return fxBase;
+		return fx;
 	}
 
 	public void Free(FxBase fb)

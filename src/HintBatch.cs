@@ -12,11 +12,6 @@ public class HintBatch : MonoBehaviour
 	private void Update()
 	{
 		// Shows the current wave index against the total, e.g. "2/5".
-		this.UILableBatch.text = string.Concat(new string[]
-		{
-			SpawnPoint.Instance.IndexBatch.ToString(),
-			"/",
-			SpawnPoint.Instance.Batches.Count.ToString()
-		});
+		this.UILableBatch.text = SpawnPoint.Instance.IndexBatch.ToString() + "/" + SpawnPoint.Instance.Batches.Count.ToString();
 	}
 }

@@ -10,16 +10,15 @@ public class HintRemainDoor : MonoBehaviour
 
 	private void Update()
 	{
-		int num = 0;
-		SpawnDoor[] array = FightGenerator.Instance.SpawnDoors;
-		foreach (SpawnDoor spawnDoor in array)
+		int count = 0;
+		foreach (SpawnDoor door in FightGenerator.Instance.SpawnDoors)
 		{
 			// Counts only doors still present and not in the Dead state.
-			if (!(spawnDoor == null) && spawnDoor.GetComponent<Creature>().CurState != Creature.State.Dead)
+			if (door != null && door.GetComponent<Creature>().CurState != Creature.State.Dead)
 			{
-				num++;
+				count++;
 			}
 		}
-		this.UILableBatch.text = num.ToString();
+		this.UILableBatch.text = count.ToString();
 	}
 }

@@ -11,7 +11,7 @@ public class HintRescue : MonoBehaviour
 	private void Update()
 	{
 		// Rescues still needed, never shown below zero.
-		int num = PlayerInfo.Instance.CurLevel.ModeParam0 - FightGenerator.Instance.RescueCount;
-		this.UILableBatch.text = Mathf.Max(0, num).ToString();
+		int remain = PlayerInfo.Instance.CurLevel.ModeParam0 - FightGenerator.Instance.RescueCount;
+		this.UILableBatch.text = Mathf.Max(0, remain).ToString();
 	}
 }

@@ -11,7 +11,7 @@ public class HintRush : MonoBehaviour
 	private void Update()
 	{
 		// Remaining distance divided by ten for display, clamped at zero; e.g. 1234 shows 123.
-		int num = PlayerInfo.Instance.CurLevel.ModeParam0 - (int)ScrollController.Instance.Offset;
-		this.UILableBatch.text = Mathf.Max(0, num / 10).ToString();
+		int remain = PlayerInfo.Instance.CurLevel.ModeParam0 - (int)ScrollController.Instance.Offset;
+		this.UILableBatch.text = Mathf.Max(0, remain / 10).ToString();
 	}
 }
