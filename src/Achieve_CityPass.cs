@@ -30,15 +30,15 @@ public class Achieve_CityPass : AchieveBase
         if (city != CityKey)
             return;
 
-        int isOK = int.MaxValue;
+        int min_stars = int.MaxValue;
         var ci = WorldDB.Instance.FindCityByKey(CityKey);
         foreach (var li in ci.Levels)
         {
-            isOK = Mathf.Min(Common.GetBitCount(PlayerInfo.Instance.GetLevelClearMask(ci.Key, li.Key)), isOK);
+            min_stars = Mathf.Min(Common.GetBitCount(PlayerInfo.Instance.GetLevelClearMask(ci.Key, li.Key)), min_stars);
         }
 
         // Only raises FinishStage, never lowers it.
-        if (isOK > FinishStage)
-            FinishStage = isOK;
+        if (min_stars > FinishStage)
+            FinishStage = min_stars;
     }
 }

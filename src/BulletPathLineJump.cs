@@ -57,14 +57,14 @@ public class BulletPathLineJump : BulletPath
 			{
 				GameObject closet = null;
 				var crts = Field.Instance.OverlapCreature(~(1 << m_bullet.Camp), transform.localPosition, JumpDistance);
-				float dist2 = float.MaxValue;
+				float min_dist = float.MaxValue;
 				foreach (var obj in crts)
 				{
-					var dist3 = Vector3.Distance(obj.transform.localPosition, transform.localPosition);
-					if (dist2 > dist3 && Mathf.Abs(dist3) > JumpDistanceMin && m_be_hits.IndexOf(obj) == -1)
+					var dist = Vector3.Distance(obj.transform.localPosition, transform.localPosition);
+					if (min_dist > dist && Mathf.Abs(dist) > JumpDistanceMin && m_be_hits.IndexOf(obj) == -1)
 					{
 						closet = obj;
-						dist2 = dist3;
+						min_dist = dist;
 					}
 				}
 

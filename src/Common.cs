@@ -765,9 +765,9 @@ public class Common : MonoBehaviour
     get
     {
       float ver = float.MaxValue;
-      string gogo = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty );
-      int dot = gogo.IndexOf( '.' );
-      float.TryParse( dot > 0 ? gogo.Substring( 0, dot ) : gogo, out ver );
+      string os_version = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty );
+      int dot = os_version.IndexOf( '.' );
+      float.TryParse( dot > 0 ? os_version.Substring( 0, dot ) : os_version, out ver );
       return ver;
     }
   }

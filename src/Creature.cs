@@ -706,7 +706,7 @@ public class Creature : MonoBehaviour
 
 	public bool CanSpawn()
 	{
-		float __st = 0.0f;
+		float spawn_duration = 0.0f;
 		if (null != m_sprite_anim)
 		{
 			// This check plays the spawn animation as a side effect.
@@ -716,12 +716,12 @@ public class Creature : MonoBehaviour
 				// Spawn duration is frames / fps, but never less than SpawnTime. Example: 10
 				// frames at 5 fps gives 2 s. Without a body animation it stays 0, so no spawn
 				// state is entered.
-				__st = (float)m_sprite_anim.frames / DefaultFramePerSecond;
+				spawn_duration = (float)m_sprite_anim.frames / DefaultFramePerSecond;
 			}
-			__st = Mathf.Max(SpawnTime, __st);
+			spawn_duration = Mathf.Max(SpawnTime, spawn_duration);
 		}
 
-		return __st > 0;
+		return spawn_duration > 0;
 	}
 
 	public void Spawn()
@@ -884,19 +884,19 @@ public class Creature : MonoBehaviour
         }
 		
 		float r = GetAmorResist(CurAmor, 1);
-        float v2 = v;
-        v2 *= r;
-        v2 *= CurReduceDamageBias;
+        float damage = v;
+        damage *= r;
+        damage *= CurReduceDamageBias;
 		// The shield soaks the reduced damage first; only the overflow past zero reaches HP.
-		// Example: shield 30, v2 50 leaves shield -20, so v2 becomes 20 and the shield is clamped
-		// back to 0. With shield 30 and v2 10, v2 becomes 0.
+		// Example: shield 30, damage 50 leaves shield -20, so damage becomes 20 and the shield is clamped
+		// back to 0. With shield 30 and damage 10, damage becomes 0.
 		if (CurAmorGrow != 0.0f)
 		{
-			float left = CurAmorGrow - v2;
-			v2 = Mathf.Max(0.0f, -left);
+			float left = CurAmorGrow - damage;
+			damage = Mathf.Max(0.0f, -left);
 			CurAmorGrow = Mathf.Clamp(left, 0.0f, AmorGrow);
 		}
-		RemainHP = Mathf.Max(0.0f, RemainHP - v2);
+		RemainHP = Mathf.Max(0.0f, RemainHP - damage);
 		
 		// Any hit, even one fully absorbed, restarts the regen delay, so the shield only regrows
 		// after AmorGrowTimeLimit seconds without damage.
@@ -906,16 +906,16 @@ public class Creature : MonoBehaviour
         {
             // Listeners get both the raw incoming value and the damage actually applied after
             // armour, bias and shield.
-            OnTakeDamage(hiter, e, this, v, v2);
+            OnTakeDamage(hiter, e, this, v, damage);
         }
         if (OnStaticTakeDamage != null)
         {
-            OnStaticTakeDamage(hiter, e, this, v, v2);
+            OnStaticTakeDamage(hiter, e, this, v, damage);
         }
 			
         if (Field.Instance != null && Camp == 0)
 		{
-			Field.Instance.UpdateDPS(v2);
+			Field.Instance.UpdateDPS(damage);
 		}
 		
 		// RemainHP is clamped at 0, so an exact compare is reliable here.
@@ -947,7 +947,7 @@ public class Creature : MonoBehaviour
 			}
 		}
 		
-		return v2;
+		return damage;
 	}
 	
 	public float TakeHealth(float v)

@@ -135,16 +135,16 @@ public class DialogMissionList : DialogBase
                 keys.Add(pair.Key);
             }
         }
-        List<string> keysTemp = new List<string>();
+        List<string> other_keys = new List<string>();
         foreach (KeyValuePair<string, PlayerInfo.MissionInfo> pair in PlayerInfo.Instance.MissionInfos)
         {
             if (!pair.Value.IsComplete || pair.Value.IsTake)
             {
-                keysTemp.Add(pair.Key);
+                other_keys.Add(pair.Key);
             }
         }
-        keysTemp.Sort();
-        keys.AddRange(keysTemp);
+        other_keys.Sort();
+        keys.AddRange(other_keys);
 
         foreach (string cur_key in keys)
         {
@@ -174,10 +174,10 @@ public class DialogMissionList : DialogBase
         // Panel height grows with screen height; at 960 active height it is 620, at 1136 it is
         // 796.
         float panel_sy = 620 + (root.activeHeight - 960);
-        Vector4 v4 = UIPanelItem.clipRange;
-        v4.y = -panel_sy / 2f;
-        v4.w = panel_sy;
-        UIPanelItem.clipRange = v4;
+        Vector4 clip_range = UIPanelItem.clipRange;
+        clip_range.y = -panel_sy / 2f;
+        clip_range.w = panel_sy;
+        UIPanelItem.clipRange = clip_range;
         // Drag area is at least the panel height so a short list cannot scroll.
         float sy = Mathf.Max(panel_sy, m_items.Count * ItemInerval);
         UIDrag.CustomRestrictSize = new Vector2(640f, sy);

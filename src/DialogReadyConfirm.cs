@@ -463,7 +463,7 @@ public class DialogReadyConfirm : DialogBase
 				{
 					// Slots left over once a list runs out are filled with locked placeholder
 					// balls.
-					objBall.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, (int)( 0 ), 1 );
+					objBall.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, 0, 1 );
 				}
 				itIdx ++;
 			}
@@ -475,7 +475,7 @@ public class DialogReadyConfirm : DialogBase
 				}
 				else
 				{
-					objBall.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, (int)( 0 ), 1 );
+					objBall.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, 0, 1 );
 				}
 				efIdx ++;
 			}
@@ -724,11 +724,11 @@ public class DialogReadyConfirm : DialogBase
 				if( ball_idx < 9 &&
 				   PlayerInfo.Instance.UnlockHeroInfos.ContainsKey( ( (Ball.ItemBallType)ball_idx ).ToString() ) )
 				{
-					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Item, (int)ball_idx, Mathf.Min( PlayerInfo.Instance.ItemBallRanks[ ball_idx ], PlayerInfo.Instance.CurLevel.MaxBallRank ) );
+					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Item, ball_idx, Mathf.Min( PlayerInfo.Instance.ItemBallRanks[ ball_idx ], PlayerInfo.Instance.CurLevel.MaxBallRank ) );
 				}
 				else
 				{
-					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, (int)( 0 ), 1 );
+					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, 0, 1 );
 				}
 			}
 			else
@@ -736,11 +736,11 @@ public class DialogReadyConfirm : DialogBase
 				if( ball_idx < 9 &&
 				   PlayerInfo.Instance.UnlockHeroInfos.ContainsKey( ( (Ball.EffectBallType)ball_idx ).ToString() ) )
 				{
-					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Effect, (int)ball_idx, Mathf.Min( PlayerInfo.Instance.EffectBallRanks[ ball_idx ], PlayerInfo.Instance.CurLevel.MaxBallRank ) );
+					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Effect, ball_idx, Mathf.Min( PlayerInfo.Instance.EffectBallRanks[ ball_idx ], PlayerInfo.Instance.CurLevel.MaxBallRank ) );
 				}
 				else
 				{
-					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, (int)( 0 ), 1 );
+					waiter_obj.GetComponent<ReadyBall>().Create( Ball.BallMode.Lock, 0, 1 );
 				}
 			}
 			waiter_idx ++;
@@ -862,7 +862,7 @@ public class DialogReadyConfirm : DialogBase
 		}
 		
 		// score confirm
-		bool fcon = false;
+		bool low_score = false;
 		
 		// tower mode forcechance to zero
 		if( PlayerInfo.Instance.CurLevel.Mode == WorldDB.LevelMode.Tower )
@@ -875,14 +875,14 @@ public class DialogReadyConfirm : DialogBase
 			var refScore = PlayerInfo.Instance.CurLevel.RefScore;
 			var curtScore = GetScoreCurt();
 			// Warns before fighting with a score under the level's reference.
-			fcon = refScore > curtScore;
+			low_score = refScore > curtScore;
 		}
 		
-		if( fcon )
+		if( low_score )
 		{
-				var dgbln = Common.CreateObject( PrefabDlgLowConfirm, gameObject );
-				dgbln.GetComponent<DialogBallLowConfirm>().Create();
-				dgbln.GetComponent<DialogBallLowConfirm>().OnOK += OnForceFight;
+				var dlg = Common.CreateObject( PrefabDlgLowConfirm, gameObject );
+				dlg.GetComponent<DialogBallLowConfirm>().Create();
+				dlg.GetComponent<DialogBallLowConfirm>().OnOK += OnForceFight;
 			return;
 		}
 		
@@ -1050,7 +1050,7 @@ public class DialogReadyConfirm : DialogBase
 		{
 			// Paid retries raise the loot multiplier by one each time, capped at
 			// TowerMaxForceCount.
-			PlayerInfo.Instance.TowerLootBias = (int)( Mathf.Min( PlayerInfo.Instance.TowerMaxForceCount, PlayerInfo.Instance.TowerInfos.ForceCount + 1 ) );
+			PlayerInfo.Instance.TowerLootBias = Mathf.Min( PlayerInfo.Instance.TowerMaxForceCount, PlayerInfo.Instance.TowerInfos.ForceCount + 1 );
 		}
 		else
 		{

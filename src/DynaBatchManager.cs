@@ -56,14 +56,14 @@ public class DynaBatchManager : MonoBehaviour
 		// at the first gap in h, and a letter stops at the first j with no _0 entry.
 		for (int i = 0; i < 26; ++i)
 		{
-			var flag = false;
-			var level = char.ConvertFromUtf32(65 + i);
+			var found = false;
+			var letter = char.ConvertFromUtf32(65 + i);
 			for (int j = 1; j < 99; ++j)
 			{
 				for(int h = 0; h < 99; ++h)
 				{
 					var name = "Field/Batch/Base/Base_";
-					name += level;
+					name += letter;
 					name += j.ToString();
 					name +="_";
 					name += h.ToString();
@@ -73,7 +73,7 @@ public class DynaBatchManager : MonoBehaviour
 						{
 							m_batchs[h] = new List<string>();
 						}
-						flag = true;
+						found = true;
 						m_batchs[h].Add(name);
 					}
 					else
@@ -81,13 +81,13 @@ public class DynaBatchManager : MonoBehaviour
 						break;
 					}
 				}
-				if(!flag)
+				if(!found)
 				{
 					break;
 				}
 				else
 				{
-					flag = false;
+					found = false;
 				}
 			}
 		}

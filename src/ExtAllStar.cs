@@ -97,28 +97,25 @@ public class ExtAllStar : ExtBase
             m_infos[(Ball.ItemBallType)ball.ModeSubType] = 1 ;
           }
 
-          int counter0 = 0 ;
           for (int j = 0; j < PlayerInfo.Instance.CurItemBalls.Count; ++j)
           {
             Ball.ItemBallType ibt = PlayerInfo.Instance.CurItemBalls[j] ;
 
-            UISpriteItemProg[counter0].fillAmount = Mathf.Clamp01((float)Infos[ibt] / (float)Ext.Param0) ;
+            UISpriteItemProg[j].fillAmount = Mathf.Clamp01((float)Infos[ibt] / (float)Ext.Param0) ;
 
             // The sign sprite's active state marks a slot as already done, so each slot adds to
             // the finish counter at most once.
-            if (Infos[ibt] >= Ext.Param0 && UISpriteItemSign[counter0].gameObject.activeSelf == false)
+            if (Infos[ibt] >= Ext.Param0 && UISpriteItemSign[j].gameObject.activeSelf == false)
             {
               // IsSucc needs exactly three finished slots; fewer equipped balls can never reach
               // it.
               m_finish_counter++ ;
 
-              UISpriteItemSign[counter0].gameObject.SetActive(true) ;
-              UISpriteItemSign[counter0].spriteName = "success" ;
+              UISpriteItemSign[j].gameObject.SetActive(true) ;
+              UISpriteItemSign[j].spriteName = "success" ;
 
-              Common.CreateObject(StarExt.Instance.PrefabFxFinish, UISpriteItemSign[counter0].transform.parent.gameObject) ;
+              Common.CreateObject(StarExt.Instance.PrefabFxFinish, UISpriteItemSign[j].transform.parent.gameObject) ;
           }
-
-            counter0 ++ ;
           }
         }
       }

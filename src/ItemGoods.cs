@@ -49,14 +49,14 @@ public class ItemGoods : MonoBehaviour
 	    	{
 	    		// BallStuff SubType has the form "<name>_<quality>", e.g. "Fire_2"; a missing or
 	    		// non-numeric second part throws here.
-	    		string[] temp = m_item.SubType.Split(new char[]{'_'});
+	    		string[] parts = m_item.SubType.Split(new char[]{'_'});
 				
-				string sprite_name = temp[0];
-				int	   sprite_qa   = int.Parse(temp[1]);
+				string sprite_name = parts[0];
+				int	   sprite_qa   = int.Parse(parts[1]);
 				
 				if( UILabelName != null )
 				{
-					UILabelName.text = Localization.instance.Get( "Stuff_" + temp[0] );
+					UILabelName.text = Localization.instance.Get( "Stuff_" + parts[0] );
 				}
 				
 				// IconItem
@@ -71,7 +71,7 @@ public class ItemGoods : MonoBehaviour
 				
 				UISpriteIcon.MakePixelPerfect();
 				
-				UISpriteIconBG.spriteName = "BG_Q_"  + int.Parse(temp[1]);
+				UISpriteIconBG.spriteName = "BG_Q_"  + int.Parse(parts[1]);
 				UISpriteIconBG.MakePixelPerfect();
 				UISpriteIconGlow.spriteName = sprite_name + "_G";
 				UISpriteIconGlow.MakePixelPerfect();
@@ -155,12 +155,12 @@ public class ItemGoods : MonoBehaviour
 		{
 			case PlayerInfo.GoodsType.BallStuff:
 			{
-				string[] temp = m_item.SubType.Split(new char[]{'_'});	
+				string[] parts = m_item.SubType.Split(new char[]{'_'});	
 				
-				string name_key = Localization.instance.Get( "Stuff_" + temp[0] );
+				string name_key = Localization.instance.Get( "Stuff_" + parts[0] );
 				// Quality 0 names are shown in black; other qualities use the same plus-one colour
 				// index as the glow.
-				string color_key = int.Parse(temp[1]) == 0 ? "[000000]" : Common.ColorStrQA[ int.Parse(temp[1]) + 1 ];
+				string color_key = int.Parse(parts[1]) == 0 ? "[000000]" : Common.ColorStrQA[ int.Parse(parts[1]) + 1 ];
 				name = color_key + name_key + "[-]";
 	    		break;
 			}
@@ -182,17 +182,17 @@ public class ItemGoods : MonoBehaviour
 		{
 			case PlayerInfo.GoodsType.BallStuff:
 	    	{
-				string[] temp = m_item.SubType.Split(new char[]{'_'});	
+				string[] parts = m_item.SubType.Split(new char[]{'_'});	
 				
 				GameObject obj = Common.CreateObject( PrefabStuffDesc, m_parent.gameObject );
-				obj.GetComponent<UI_StuffDesc>().CreateForBuy( temp[0], int.Parse(temp[1]), m_item.Count, m_item.PriceKey, m_item.PriceValue );
+				obj.GetComponent<UI_StuffDesc>().CreateForBuy( parts[0], int.Parse(parts[1]), m_item.Count, m_item.PriceKey, m_item.PriceValue );
 				obj.GetComponent<UI_StuffDesc>().OnBuyConfirm = this.OnSpendConfirm;
 				break;
 			}
 			case PlayerInfo.GoodsType.Exchange:
 	    	{
-				string cont1 = Localization.instance.Get( "UI_Goods_BuyConfirm" );
-				string cont = StringHelper.ParseKeyString( cont1, GetItemName() );
+				string fmt = Localization.instance.Get( "UI_Goods_BuyConfirm" );
+				string cont = StringHelper.ParseKeyString( fmt, GetItemName() );
 
 				GameObject obj = Common.CreateObject( PrefabConfirm, m_parent.gameObject );
 				obj.GetComponent<UI_SpendConfirm>().Create( cont, m_item.PriceKey, m_item.PriceValue );

@@ -55,8 +55,8 @@ public class ItemMagicStore : MonoBehaviour
         }
         else {
             // The message shows the opening city as a 1-based number.
-            string key = StringHelper.ParseKeyString(Localization.instance.Get("UI_NoOpen_Tower"), (WorldDB.Instance.FindCityIndexByKey(WorldDB.CombinOpenCity) + 1).ToString(), Localization.instance.Get("City_" + WorldDB.CombinOpenCity));
-            Common.Instance.MsgBox(key, 3);
+            string msg = StringHelper.ParseKeyString(Localization.instance.Get("UI_NoOpen_Tower"), (WorldDB.Instance.FindCityIndexByKey(WorldDB.CombinOpenCity) + 1).ToString(), Localization.instance.Get("City_" + WorldDB.CombinOpenCity));
+            Common.Instance.MsgBox(msg, 3);
         }
     }
 

@@ -56,9 +56,9 @@ public class ItemSkyTower : MonoBehaviour
             string fmt = Localization.instance.Get("UI_NoOpen_Tower");
             // The city index is zero-based, so +1 shows it as a one-based number: index 2 is shown
             // as 3.
-            string msg0 = StringHelper.ParseKeyString(fmt, (WorldDB.Instance.FindCityIndexByKey(WorldDB.TowerOpenCity) + 1).ToString(),
+            string msg = StringHelper.ParseKeyString(fmt, (WorldDB.Instance.FindCityIndexByKey(WorldDB.TowerOpenCity) + 1).ToString(),
                 Localization.instance.Get("City_" + WorldDB.TowerOpenCity));
-            Common.Instance.MsgBox(msg0, 3.0f);
+            Common.Instance.MsgBox(msg, 3.0f);
             return;
         }
         ShowLevel();

@@ -53,13 +53,13 @@ public class MaskUI : MonoBehaviour
             go.AddComponent<MaskUnit>();
         }
 
-        GameObject go2 = new GameObject("CT");
-        go2.layer = 11;
-        go2.transform.parent = transform;
-        go2.transform.localPosition = Vector3.zero;
-        go2.transform.localScale = Vector3.one;
+        GameObject go_ct = new GameObject("CT");
+        go_ct.layer = 11;
+        go_ct.transform.parent = transform;
+        go_ct.transform.localPosition = Vector3.zero;
+        go_ct.transform.localScale = Vector3.one;
 
-        m_tex_ct = go2.AddComponent<UITexture>();
+        m_tex_ct = go_ct.AddComponent<UITexture>();
         m_tex_ct.mainTexture = TextureCT;
         m_tex_ct.shader = ShaderBG;
         

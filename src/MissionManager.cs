@@ -100,31 +100,31 @@ public class MissionManager : MonoBehaviour {
 		// 任务定义为指定了NextMissionKey的一组任务
 		
 		List<string> list = new List<string>();
-		foreach(MissionDB.Mission ms1 in MissionDB.Instance.Missions)
+		foreach(MissionDB.Mission chain_head in MissionDB.Instance.Missions)
 		{
 			// Each explore chain starts at a mission with no predecessor; the chain is issued only
 			// when none of its links is held by the player.
-			if(ms1.Cate == "Exp" && ms1.PrevMission == null)
+			if(chain_head.Cate == "Exp" && chain_head.PrevMission == null)
 			{
 				// 首领任务
 
 				bool hold = false;
-				MissionDB.Mission mms = ms1;
-				while(mms != null)
+				MissionDB.Mission link = chain_head;
+				while(link != null)
 				{
-					if(PlayerInfo.Instance.MissionInfos.ContainsKey(mms.Key))
+					if(PlayerInfo.Instance.MissionInfos.ContainsKey(link.Key))
 					{
 						hold = true;
 						break;
 					}
 					
 					// The walk stops when FindMission returns null for the end of the chain.
-					mms = MissionDB.Instance.FindMission(mms.NextMission);
+					link = MissionDB.Instance.FindMission(link.NextMission);
 				}
 				
 				if(hold == false)
 				{
-					list.Add(ms1.Key);
+					list.Add(chain_head.Key);
 				}
 			}
 		}

@@ -294,7 +294,7 @@ public class ProductManager : MonoBehaviour
             }
         }
 
-        bool dec = PlayerInfo.Instance.AutoSave;
+        bool prev_auto_save = PlayerInfo.Instance.AutoSave;
         PlayerInfo.Instance.AutoSave = false;
 
         if (gp != 0)
@@ -320,7 +320,7 @@ public class ProductManager : MonoBehaviour
             PlayerInfo.Instance.ModifyStuffCount(s.Key, s.Value);
         }
 
-        PlayerInfo.Instance.AutoSave = dec;
+        PlayerInfo.Instance.AutoSave = prev_auto_save;
         PlayerInfo.Instance.CacheSave();
 
         if (OnBuyResult != null)

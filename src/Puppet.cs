@@ -200,18 +200,18 @@ public class Puppet : MonoBehaviour
 					{
 						// Resource path comes from the enum name, so renaming a SpawnFX_Type value
 						// means renaming the prefab under Spawn/.
-						var temp = Instantiate (Resources.Load ("Spawn/" + SpawnFX.ToString ())) as GameObject;
-						temp.transform.parent = CameraHandle.Instance.transform;
-						temp.transform.localScale = new Vector3 (bias, bias, 1);
-						temp.transform.localPosition = Field.AdjustDepth (local_pos) + Vector3.back;
-						foreach(UITweener tw in temp.GetComponentsInChildren<UITweener>())
+						var spawn_fx = Instantiate (Resources.Load ("Spawn/" + SpawnFX.ToString ())) as GameObject;
+						spawn_fx.transform.parent = CameraHandle.Instance.transform;
+						spawn_fx.transform.localScale = new Vector3 (bias, bias, 1);
+						spawn_fx.transform.localPosition = Field.AdjustDepth (local_pos) + Vector3.back;
+						foreach(UITweener tw in spawn_fx.GetComponentsInChildren<UITweener>())
 						{
 							// Tweens and the object both last one second past PrepareTime, so the
 							// effect fades out after the creature appears.
 							tw.duration = PrepareTime + 1;
 						}
 						                             
-						DestroyObject (temp, PrepareTime + 1);
+						DestroyObject (spawn_fx, PrepareTime + 1);
 					}
 
 					var temp_2 = Instantiate (Resources.Load ("Spawn/CreatureRaise")) as GameObject;

@@ -254,12 +254,12 @@ public class ReadyBall : MonoBehaviour
 
         // Mode stays in place and only subtype and rank move; both sides redraw and both swap
         // handlers fire, each with itself first.
-        int temp = rb.BallSubType;
-        int temp2 = rb.BallRank;
+        int other_sub_type = rb.BallSubType;
+        int other_rank = rb.BallRank;
         rb.BallSubType = BallSubType;
         rb.BallRank = BallRank;
-        BallSubType = temp;
-        BallRank = temp2;
+        BallSubType = other_sub_type;
+        BallRank = other_rank;
         PlayTweenJump();
         rb.PlayTweenJump();
         UpdateState();

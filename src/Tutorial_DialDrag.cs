@@ -114,20 +114,20 @@ public class Tutorial_DialDrag : TutorialBase
     /// </summary>
     bool ShowSelect()
     {
-        Monster spblo = null;
+        Monster doctor = null;
         foreach (Monster ob in CameraHandle.Instance.GetComponentsInChildren<Monster>())
         {
             if ( ob.Proto.Key == "Doctor01" )
             {
-                spblo = ob;
+                doctor = ob;
                 break;
             }
         }
-        if ( spblo != null )
+        if ( doctor != null )
         {
             m_trigger_select = true;
             Common.Instance.PauseCounter++;
-            Common.Instance.EnableMask( spblo.transform.localPosition, new Vector2( 150, 150 ), Color.black, 0.5f, true, Localization.instance.Get( "Tutorial_FirstKill" ) );
+            Common.Instance.EnableMask( doctor.transform.localPosition, new Vector2( 150, 150 ), Color.black, 0.5f, true, Localization.instance.Get( "Tutorial_FirstKill" ) );
             return true;
         }
         return false;

@@ -49,24 +49,24 @@ public class UI_Clue : DialogBase
         // entered. Example: the third clue is offset 200 down.
         foreach (var v in UITweenEnter)
         {
-            TweenPosition p1;
-            p1 = v as TweenPosition;
-            if (p1 != null)
+            TweenPosition tween_pos;
+            tween_pos = v as TweenPosition;
+            if (tween_pos != null)
             {
-                p1.from += Vector3.down * InstCount * 100;
-                p1.to += Vector3.down * InstCount * 100;
+                tween_pos.from += Vector3.down * InstCount * 100;
+                tween_pos.to += Vector3.down * InstCount * 100;
             }
 
         }
 
         foreach (var v in UITweenLeave)
         {
-            TweenPosition p1;
-            p1 = v as TweenPosition;
-            if (p1 != null)
+            TweenPosition tween_pos;
+            tween_pos = v as TweenPosition;
+            if (tween_pos != null)
             {
-                p1.from += Vector3.down * InstCount * 100;
-                p1.to += Vector3.down * InstCount * 100;
+                tween_pos.from += Vector3.down * InstCount * 100;
+                tween_pos.to += Vector3.down * InstCount * 100;
             }
 
         }

@@ -61,8 +61,8 @@ public class VehiclePowerSkill : MonoBehaviour {
         if (m_counter_rot > 0.0f) {
             m_counter_rot -= Time.deltaTime;
             if (m_counter_rot <= 0.0f) {
-                foreach (UITweener tter in this.UITweenRotaion) {
-                    tter.enabled = false;
+                foreach (UITweener tw in this.UITweenRotaion) {
+                    tw.enabled = false;
                 }
             }
         }
@@ -111,10 +111,10 @@ public class VehiclePowerSkill : MonoBehaviour {
             PlayerInfo.Instance.UpdateVehicleFreeSkillCount(m_proto_vehicle.Key, Mathf.Max(0, count - 1));
         } else {
             if (this.CurSpend > PlayerInfo.Instance.CP) {
-                foreach (UITweener tter in this.UITweenNotEnoughGP) {
-                    tter.enabled = true;
-                    tter.Reset();
-                    tter.Play(true);
+                foreach (UITweener tw in this.UITweenNotEnoughGP) {
+                    tw.enabled = true;
+                    tw.Reset();
+                    tw.Play(true);
                 }
                 return;
             }
@@ -136,20 +136,20 @@ public class VehiclePowerSkill : MonoBehaviour {
             // Every creature under the camera whose camp differs from this vehicle's gets each
             // effect once.
             Creature[] arrCrts = CameraHandle.Instance.gameObject.GetComponentsInChildren<Creature>();
-            foreach (Creature temp in arrCrts) {
-                if (temp.Camp != m_vehicle.gameObject.GetComponent<Creature>().Camp) {
+            foreach (Creature crt in arrCrts) {
+                if (crt.Camp != m_vehicle.gameObject.GetComponent<Creature>().Camp) {
                     foreach (Effect effect in this.PrefabEffects) {
                         m_counter_rot = Mathf.Max(m_counter_rot, effect.LifeTime);
                         effect.EffectBias.SetMul("VehiclePowerSkill", Mathf.Min(5f, FightGenerator.Instance.DifficultRate));
-                        Effect.ActiveGeneral(effect, m_vehicle.Crt, temp);
+                        Effect.ActiveGeneral(effect, m_vehicle.Crt, crt);
                     }
                 }
             }
         }
-        foreach (UITweener tter in this.UITweenRotaion) {
-            tter.enabled = true;
-            tter.Reset();
-            tter.Play(true);
+        foreach (UITweener tw in this.UITweenRotaion) {
+            tw.enabled = true;
+            tw.Reset();
+            tw.Play(true);
         }
 
         // Refresh runs after the cooldown is set, so the panels reflect the new free count, CP and
