@@ -19,7 +19,7 @@ public class AI_Ghost : AI_Controller {
 		if(m_target == null || m_target.CurState == Creature.State.Dead ){
 			// The mask has every camp bit set except this creature's own camp, so only other camps
 			// are found.
-			var buffer = Field.Instance.OverlapCreature((int)(~((int)1 << (int)m_crt.Camp)), m_crt.transform.localPosition, DetectRadius, 1 << 2 );
+			var buffer = Field.Instance.OverlapCreature(~(1 << m_crt.Camp), m_crt.transform.localPosition, DetectRadius, 1 << 2 );
 			//find m_target
 			float nearest = float.MaxValue;
 			Creature choose = null;

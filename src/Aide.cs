@@ -162,7 +162,7 @@ public class Aide : MonoBehaviour
 
         // The damage multiplier is 1 + rank × AideLevelupDamageScale. For example, rank 2 with a
         // scale of 0.5 gives 2.
-        AttachGun.AttribModDamageScale.SetMul("AideRT", (float)m_max_level * AideDB.AideLevelupDamageScale + 1f);
+        AttachGun.AttribModDamageScale.SetMul("AideRT", m_max_level * AideDB.AideLevelupDamageScale + 1f);
         
         m_idx_in_vehicle = idx;
         var prog = Common.CreateObject(PrefabAideProg, transform.parent.gameObject);

@@ -116,7 +116,7 @@ public class Ball : MonoBehaviour
 		{
 			if(v.tweenGroup == (int)TI.TweenGroup.EnergyLevelup)
 			{
-				m_ts_level_up = v as TweenScale;
+				m_ts_level_up = v;
 			}
 		}
 
@@ -173,7 +173,7 @@ public class Ball : MonoBehaviour
 
 		// The back sprite name combines colour and rank, so the "rank" sprites must exist for
 		// every level up to MaxLevel. BallMode.Income changes no sprites.
-		if( (int)Mode == (int)BallMode.Item )
+		if( Mode == BallMode.Item )
 		{
 			UISpriteBack.spriteName = "ball_red_rank" + m_cur_level.ToString();
 			UISpriteIcon.spriteName = ((ItemBallType)st).ToString();

@@ -171,7 +171,7 @@ public class Bullet : MonoBehaviour
 		// Distance is summed per frame from m_prev_pos, so a curved path counts its real length
 		// rather than the straight line from the first hit.
 		if (m_is_penetrating) {
-			m_penetrate_distance_counter += Vector3.Distance((Vector3)transform.localPosition, m_prev_pos);
+			m_penetrate_distance_counter += Vector3.Distance(transform.localPosition, m_prev_pos);
 			if (m_penetrate_distance_counter >= PenetrateDistance)
 				OnPathArrive();
 		}
@@ -369,10 +369,10 @@ public class Bullet : MonoBehaviour
 	private void PickExplosion(out List<GameObject> objs) {
 		float explode_radius = IsPower ? PowerExplodeRangeBias * ExplosionRadius : ExplosionRadius;
 		// Layer mask of all camps except the bullet's. The radius is scaled only for power shots.
-		objs = Field.Instance.OverlapCreature(~(1 << Camp), (Vector3)transform.localPosition, explode_radius, IgnoreSweet ? 2 : 0);
+		objs = Field.Instance.OverlapCreature(~(1 << Camp), transform.localPosition, explode_radius, IgnoreSweet ? 2 : 0);
 		for (int i = 0; i < objs.Count; i++) {
 			var crtobj = objs[i];
-			var dir = ((Vector3)crtobj.transform.localPosition -(Vector3) transform.localPosition).normalized;
+			var dir = (crtobj.transform.localPosition - transform.localPosition).normalized;
 			var distance = Vector3.Distance(crtobj.transform.localPosition, transform.localPosition);
 			var angle = Vector3.Angle(Vector3.up, dir);
 			// Creatures above ExplosionAngle from up are dropped only beyond 20% of the unscaled

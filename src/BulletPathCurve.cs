@@ -33,7 +33,7 @@ public class BulletPathCurve : BulletPath
 
 	public override void SetTarget(bool is_far, GameObject obj, Vector3 pos) {
 		if (is_far) {
-			Vector3 direct = pos - (Vector3)transform.localPosition;
+			Vector3 direct = pos - transform.localPosition;
 			// The bend side depends on which half of the screen the target is in, so shots mirror
 			// left and right.
 			Vector3 normal1 = pos.x < 0 ? Vector3.Cross (Vector3.forward, direct.normalized) * direct.magnitude : Vector3.Cross (direct.normalized, Vector3.forward) * direct.magnitude;
@@ -50,7 +50,7 @@ public class BulletPathCurve : BulletPath
 			Vector3 p11 = normal2;
 			Vector3 p13 = pos;
 			// The tail ends 400 units from the start along normal2, extending past the target.
-			Vector3 p14 = (Vector3)transform.localPosition + normal2.normalized * 400.0f;
+			Vector3 p14 = transform.localPosition + normal2.normalized * 400.0f;
 			Vector3[] arr02 = new Vector3[64];
 			// The tangent shrinks with distance. Example: 350 units gives ceil 4, factor 10-4=6,
 			// times 0.4 = 2.4×(-direct); 900 or more bottoms out at 0.4.
@@ -66,7 +66,7 @@ public class BulletPathCurve : BulletPath
 
 			TargetPosition = pos;
 		} else {
-			Vector3 direct = pos - (Vector3)transform.localPosition;
+			Vector3 direct = pos - transform.localPosition;
 			Vector3 normal1 = Vector3.Cross (Vector3.forward, direct.normalized) * direct.magnitude;
 			Vector3 normal2 = -normal1;
 			// 轨迹渐入弯曲曲线

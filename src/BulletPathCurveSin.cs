@@ -41,7 +41,7 @@ public class BulletPathCurveSin : BulletPath
 
 	public override void SetTarget(bool is_far, GameObject obj, Vector3 pos) {
 		List<Vector3[]> arrs = new List<Vector3[]>();
-		Vector3 direct = pos - (Vector3)transform.localPosition;
+		Vector3 direct = pos - transform.localPosition;
 		Vector3 curp = transform.localPosition;
 
 		float range = SinWaveRange + UnityEngine.Random.Range(0, SinWaveRangeVar);

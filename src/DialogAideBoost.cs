@@ -207,7 +207,7 @@ public class DialogAideBoost : DialogBase
 
         this.UISpriteBG.spriteName = "Icon_" + m_key_vehicle;
         // Snaps to the last unlocked card. With nothing unlocked the index stays -1 and the grid
-        // value is 1, outside the 0 to -(AideRankMax-1) range.
+        // value 1 is clamped to 0, the first card.
         this.DragSnap.SnapGridCurX = -cur_unlock_max_idx;
     }
 
@@ -356,7 +356,7 @@ public class DialogAideBoost : DialogBase
             return false;
         }
 
-        if (PlayerInfo.Instance.AideSoles[card.Aide.Key] < AideCfg.Inst.GetAideBoostSpend(info.Rank, (int)card.Aide.Rank))
+        if (PlayerInfo.Instance.AideSoles[card.Aide.Key] < AideCfg.Inst.GetAideBoostSpend(info.Rank, card.Aide.Rank))
         {
             if (cause != null)
             {
@@ -410,7 +410,7 @@ public class DialogAideBoost : DialogBase
             card.SoleInject();
             card.OnInjectFinish += OnBoostInjectFinish;
             PlayerInfo.AideInfo info = PlayerInfo.Instance.AideInfos[card.Aide.Key];
-            PlayerInfo.Instance.DecreAideSole(info.Key, AideCfg.Inst.GetAideBoostSpend(info.Rank, (int)card.Aide.Rank));
+            PlayerInfo.Instance.DecreAideSole(info.Key, AideCfg.Inst.GetAideBoostSpend(info.Rank, card.Aide.Rank));
             PlayerInfo.Instance.SetAideRank(info.Key, info.Rank + 1);
 
             // info is read after SetAideRank. This only reflects the new rank if info refers to

@@ -539,8 +539,8 @@ public class DialogAideGain : DialogBase
             return 0;
         }
 
-        return (int)(AideCfg.Inst.AideGainSpendBase + AideCfg.Inst.AideGainSpendBias * ((PlayerInfo.Instance.AidGainInfo.DayFetchCount - 
-                     AideCfg.Inst.AideDayFreeCount) / 5));
+        return AideCfg.Inst.AideGainSpendBase + AideCfg.Inst.AideGainSpendBias * ((PlayerInfo.Instance.AidGainInfo.DayFetchCount - 
+                     AideCfg.Inst.AideDayFreeCount) / 5);
     }
 
     private void OnClickActive()

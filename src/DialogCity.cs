@@ -227,7 +227,7 @@ public class DialogCity : DialogBase {
                     PlayerInfo.Instance.GetCityStarCount(Info.Key), ++m_pass_city_flicker_times).ToString();
 
                 // jump gp
-                GameObject goj = Common.CreateObject(PrefabJumpGP, RootStarCount);
+                Common.CreateObject(PrefabJumpGP, RootStarCount);
                 m_pass_city_star_idx++;
 
                 // Each level flickers once per set bit in its clear mask; a mask of 0b101 gives

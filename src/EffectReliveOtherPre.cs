@@ -54,7 +54,7 @@ public class EffectReliveOtherPre : Effect
             return;
         }
 
-        EffectReliveOtherFlag eff_flag = ForReliveCrt.gameObject.AddComponent<EffectReliveOtherFlag>() as EffectReliveOtherFlag;
+        EffectReliveOtherFlag eff_flag = ForReliveCrt.gameObject.AddComponent<EffectReliveOtherFlag>();
         eff_flag.PrefabSummonFX = PrefabSummonFX;
         eff_flag.Create(caster);
     }

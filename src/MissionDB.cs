@@ -185,7 +185,7 @@ public class MissionDB : MonoBehaviour
 	/// </summary>
 	public void FillHeroMission()
 	{
-		for(int i=0; i < (int)System.Enum.GetValues(typeof(Ball.ItemBallType)).Length; i++)
+		for(int i=0; i < System.Enum.GetValues(typeof(Ball.ItemBallType)).Length; i++)
 		{
 			// Casts the index to the enum, which assumes the values run 0..Count-1.
 			Ball.ItemBallType type = (Ball.ItemBallType)i;
@@ -206,7 +206,7 @@ public class MissionDB : MonoBehaviour
 			m_missions.Add(mis);
 		}
 		
-		for(int i=0; i < (int)System.Enum.GetValues(typeof(Ball.EffectBallType)).Length; i++)
+		for(int i=0; i < System.Enum.GetValues(typeof(Ball.EffectBallType)).Length; i++)
 		{
 			Ball.EffectBallType type = (Ball.EffectBallType)i;
 			

@@ -2382,7 +2382,7 @@ public class PlayerInfo
         else
             des = GetCryptKey();
         CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Read);
-        byte[] bs = new byte[(int)datas.Length];
+        byte[] bs = new byte[datas.Length];
         for (int n = 0, r; n < bs.Length && (r = cs.Read(bs, n, bs.Length - n)) > 0; n += r) { }
         string str = System.Text.Encoding.UTF8.GetString(bs);
         cs.Close();
@@ -2401,12 +2401,12 @@ public class PlayerInfo
         float boost = 0.0f, pow = 0.0f;
         foreach (Ball.ItemBallType ibt in items)
         {
-            boost += (float)Instance.ItemBallRanks[(int)ibt] / (PartnerCfg.Inst.BallBoostSpend.Length * 6f);
+            boost += Instance.ItemBallRanks[(int)ibt] / (PartnerCfg.Inst.BallBoostSpend.Length * 6f);
             pow += Instance.ItemBallPowers[(int)ibt] / (PartnerCfg.Inst.BallPowerSpend.Length * 6f);
         }
         foreach (Ball.EffectBallType ebt in effects)
         {
-            boost += (float)Instance.EffectBallRanks[(int)ebt] / (PartnerCfg.Inst.BallBoostSpend.Length * 6f);
+            boost += Instance.EffectBallRanks[(int)ebt] / (PartnerCfg.Inst.BallBoostSpend.Length * 6f);
             pow += Instance.EffectBallPowers[(int)ebt] / (PartnerCfg.Inst.BallPowerSpend.Length * 6f);
         }
 
@@ -2425,8 +2425,8 @@ public class PlayerInfo
         VehicleInfo vi = Instance.VehicleInfos[v.Key];
 
         float score = 0.0f;
-        score += (vi.BoostRanks[0] + vi.BoostRanks[1] + vi.BoostRanks[2]) / ((float)VehicleCfg.Inst.BoostSpend.Length * 3f) * 0.4f;
-        score += (vi.PowerupRanks[0] + vi.PowerupRanks[1] + vi.PowerupRanks[2]) / ((float)VehicleCfg.Inst.PowerSpendXP.Length * 3f) * 0.5f;
+        score += (vi.BoostRanks[0] + vi.BoostRanks[1] + vi.BoostRanks[2]) / (VehicleCfg.Inst.BoostSpend.Length * 3f) * 0.4f;
+        score += (vi.PowerupRanks[0] + vi.PowerupRanks[1] + vi.PowerupRanks[2]) / (VehicleCfg.Inst.PowerSpendXP.Length * 3f) * 0.5f;
         score += vi.IsFinalActive ? 0.1f : 0.0f;
 
         score *= v.ScoreBias;
@@ -2443,8 +2443,8 @@ public class PlayerInfo
         VehicleInfo vi = Instance.VehicleInfos[v.Key];
         
         float score = 0.0f;
-        score += (vi.BoostRanks[0] + vi.BoostRanks[1] + vi.BoostRanks[2] - 1) / ((float)VehicleCfg.Inst.BoostSpend.Length * 3f) * 0.4f;
-        score += (vi.PowerupRanks[0] + vi.PowerupRanks[1] + vi.PowerupRanks[2]) / ((float)VehicleCfg.Inst.PowerSpendXP.Length * 3f) * 0.5f;
+        score += (vi.BoostRanks[0] + vi.BoostRanks[1] + vi.BoostRanks[2] - 1) / (VehicleCfg.Inst.BoostSpend.Length * 3f) * 0.4f;
+        score += (vi.PowerupRanks[0] + vi.PowerupRanks[1] + vi.PowerupRanks[2]) / (VehicleCfg.Inst.PowerSpendXP.Length * 3f) * 0.5f;
         score += vi.IsFinalActive ? 0.1f : 0.0f;
 
         score *= v.ScoreBias;
@@ -2460,7 +2460,7 @@ public class PlayerInfo
         PlayerInfo.AideInfo ai = Instance.AideInfos[ak];
 
         float score_ai = 0.0f;
-        score_ai += (ai.Rank + 1f) / (float)AideCfg.Inst.AideBoostSpend.Length * 0.5f;
+        score_ai += (ai.Rank + 1f) / AideCfg.Inst.AideBoostSpend.Length * 0.5f;
         score_ai += (a.Rank + 1f) / AideDB.AideRankMax * 0.5f;
         score_ai *= a.ScoreBias;
 

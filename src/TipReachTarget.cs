@@ -58,9 +58,9 @@ public class TipReachTarget : MonoBehaviour {
         }
         else if (PlayerInfo.Instance.CurLevel.Mode == WorldDB.LevelMode.Rush)
         {
-            // Both values are truncated to int before subtracting, so a fractional offset can
+            // The offset is truncated to int before subtracting, so a fractional offset can
             // shift the 300 threshold by one unit.
-            int remain_dist = (int)PlayerInfo.Instance.CurLevel.ModeParam0 - (int)ScrollController.Instance.Offset;
+            int remain_dist = PlayerInfo.Instance.CurLevel.ModeParam0 - (int)ScrollController.Instance.Offset;
             if (remain_dist <= 300)
             {
                 if (!m_is_trigger)

@@ -151,7 +151,7 @@ public class UI_MsgBoxWin : MonoBehaviour {
 					}
 
 
-					if ((int)PlayerInfo.Instance.CurCity.Mode == (int)WorldDB.CityMode.Main) {
+					if (PlayerInfo.Instance.CurCity.Mode == WorldDB.CityMode.Main) {
 						// Checkpoint flag shows only for a goal done now but not before, and only
 						// in Main cities.
 						if ((m_curt_state & (1<<ext_index)) != 0

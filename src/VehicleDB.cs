@@ -94,7 +94,7 @@ public class VehicleDB : MonoBehaviour {
 		{
 			// Value = a + b * rank^c from ParamFloat[0..2]; e.g. {1, 2, 0.5} at rank 4 gives 1 + 2
 			// * 2 = 5. ParamFloat needs at least 3 entries.
-			return ParamFloat[0] + ParamFloat[1] * Mathf.Pow( (float)rank, ParamFloat[2] );
+			return ParamFloat[0] + ParamFloat[1] * Mathf.Pow( rank, ParamFloat[2] );
 		}
 		public string GetValueStr( int rank )
 		{
@@ -213,11 +213,8 @@ public class VehicleDB : MonoBehaviour {
 	}
 	public static string GetBoostDescrib( Vehicle vehicle, int boost_idx )
 	{
-		string desc = string.Empty;
 		BoostDesc bd = vehicle.Boosts[boost_idx];
-		string text = Localization.instance.Get("Vehicle_"+bd.BType.ToString());
-		desc = text;
-		return desc;
+		return Localization.instance.Get("Vehicle_"+bd.BType.ToString());
 	}
 	public bool IsAllBoostFinish(string k)
 	{

@@ -167,7 +167,7 @@ public class VehicleGrowConfirm : DialogBase
 			
 			RootBoost.SetActive(false);
 			
-			UILabelFinalDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr((int)Mathf.FloorToInt(power_rank));
+			UILabelFinalDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr(Mathf.FloorToInt(power_rank));
 			
 			UIBtnMsgYes.gameObject.SetActive(true);
 			UIBtnMsgBoostConfirm.gameObject.SetActive(false);
@@ -200,8 +200,8 @@ public class VehicleGrowConfirm : DialogBase
 			UIBtnMsgBoostConfirm.gameObject.SetActive(false);
 			UIBtnMsgPowerConfirm.gameObject.SetActive(true);
 			
-			UILabelCurtDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr((int)Mathf.FloorToInt(power_rank));
-			UILabelNextDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr((int)Mathf.FloorToInt(power_rank + 1));
+			UILabelCurtDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr(Mathf.FloorToInt(power_rank));
+			UILabelNextDesc.text = VehicleProto.Boosts[BoostIndex].GetValueStr(Mathf.FloorToInt(power_rank + 1));
 
 			// This equality holds only while no level-up animation is running, so the bar is not
 			// overwritten mid-animation.
@@ -331,7 +331,7 @@ public class VehicleGrowConfirm : DialogBase
 		// XP gained: 75 lifts it to 3, then the remaining 45 of 100 gives 3.45.
 		for(int i = (int)power_rank; i < VehicleCfg.Inst.PowerSpendXP.Length; ++i)
 		{
-			int spend_now = (int)Mathf.CeilToInt((1 - (power_rank - (int)power_rank))
+			int spend_now = Mathf.CeilToInt((1 - (power_rank - (int)power_rank))
 			                                     * VehicleCfg.Inst.GetPowerSpendXP(VehicleProto, i));
 			if(posunch_xp < spend_now)
 			{

@@ -266,7 +266,7 @@ public class VehicleNode : MonoBehaviour
             for (int i = 0; i < RootStar.Length; ++i)
             {
                 // Only one star is lit, the one at index rank minus one. A rank of 0 lights none.
-                RootStar[i].SetActive(i == ((int)aide.Rank) - 1);
+                RootStar[i].SetActive(i == aide.Rank - 1);
             }
 
             for ( var i = 0; i < RootHints.Length; ++i)
