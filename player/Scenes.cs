@@ -39,7 +39,7 @@ namespace Player
       PrefabLoader.BuildScene("World");
     }
 
-    /// <summary>The fight: Resources/Scenes/Fight.json, written with FightGenerator (its own issue).</summary>
+    /// <summary>The fight: Resources/Scenes/Fight.json, written with FightGenerator.</summary>
     public static void BuildFight()
     {
       PrefabLoader.BuildScene("Fight");

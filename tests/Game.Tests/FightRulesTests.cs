@@ -1,6 +1,6 @@
-// In the fight (issue 9): monsters' AI and abilities, status effects, star objectives, the in-fight
+// In the fight: monsters' AI and abilities, status effects, star objectives, the in-fight
 // hints, the monster card, the kill streak and the fight's events for achievements and missions;
-// the loot pickups (issue 5); the slips of issue 10 and the mends of issue 2 that the fight rests on.
+// the loot pickups, the wave spawns and the reaction attack's choice of target.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -241,7 +241,7 @@ namespace Game.Tests
       Assert.Equal("105", nm.UILabelTarget.text);
     }
 
-    /// <summary>Issue 10, slip 4.</summary>
+    /// <summary>Ending the speed-up removes only its own multiplier: another under the same key stays.</summary>
     [Fact]
     public void AnAcceleratingMonsterEndsItsSpeedUpAloneAndTellsItsListeners()
     {
@@ -261,7 +261,6 @@ namespace Game.Tests
       Assert.True(ended);
     }
 
-    /// <summary>Issue 10, slip 5.</summary>
     [Fact]
     public void APushedMonsterShrinksThenZoomsBackOut()
     {
@@ -280,7 +279,6 @@ namespace Game.Tests
       Assert.Null(Effect<EffectTranslate>(m));
     }
 
-    /// <summary>Issue 10, slip 8.</summary>
     [Fact]
     public void ADyingHealerHealsEachFriendByItsOwnInfectionAndNotAfterItsEffectEnded()
     {
@@ -305,7 +303,6 @@ namespace Game.Tests
       Assert.Equal(60, friend.RemainHP, 1);
     }
 
-    /// <summary>Issue 10, slip 14.</summary>
     [Fact]
     public void ADamageBoostFromNoCasterEndsWithItsLife()
     {
@@ -322,7 +319,7 @@ namespace Game.Tests
       Assert.Equal(1f, m.CurReduceDamageBias, 2);
     }
 
-    /// <summary>Issue 2: EffectDamageImprove's ExistMode.Once (the aides' bullets make their targets take
+    /// <summary>EffectDamageImprove's ExistMode.Once (the aides' bullets make their targets take
     /// more damage under one named multiplier, which stays).</summary>
     [Fact]
     public void AnAidesHitMarksItsTargetUnderOneNamedMultiplierThatStays()
@@ -428,7 +425,7 @@ namespace Game.Tests
           }
     }
 
-    /// <summary>Issue 2: ExtAllStar reads CurItemBalls.Count and tells item balls by Ball.BallMode.Item.</summary>
+    /// <summary>ExtAllStar reads CurItemBalls.Count and tells item balls by Ball.BallMode.Item.</summary>
     [Fact]
     public void AllStarNeedsKillsWithEachOfTheThreeItemBalls()
     {
@@ -472,7 +469,7 @@ namespace Game.Tests
       Assert.Equal("2/2", Text("UILableBatch"));
     }
 
-    /// <summary>Issue 2: TutorialMsg counts the monsters (camp 0) only: the vehicle, of camp 1, alive
+    /// <summary>TutorialMsg counts the monsters (camp 0) only: the vehicle, of camp 1, alive
     /// under the camera, does not hold its message back.</summary>
     [Fact]
     public void TheBatchMessageWaitsForTheMonstersOnly()
@@ -572,7 +569,7 @@ namespace Game.Tests
       Assert.Equal(hits + 1, PlayerInfo.Instance.AchieveInfos["Achieve_BallItem_Hit_" + item].Param);
     }
 
-    // ---- loot (issue 5)
+    // ---- loot
 
     [Fact]
     public void ACoinTappedFliesToTheVehicleAndIsTalliedForTheReward()
@@ -615,7 +612,6 @@ namespace Game.Tests
       Assert.Equal(gp + LooterSign.GP_Values[0], LooterMainMode.Instance.LootCountGP);
     }
 
-    /// <summary>Issue 10, slip 3.</summary>
     [Fact]
     public void AMonsterThatCarriesThreeCoinsDropsThree()
     {
@@ -630,7 +626,7 @@ namespace Game.Tests
       Assert.Equal(3, CameraHandle.Instance.GetComponentsInChildren<LootItem>().Count(l => l.Loot == LooterSign.LootType.GP_2));
     }
 
-    // ---- issue 2: the mends the fight rests on
+    // ---- wave spawns and the reaction attack's target
 
     [Fact]
     public void EachPuppetOfAWaveSpawnsItsMonsterOnce()

@@ -300,7 +300,7 @@ namespace Game.Tests
       Assert.DoesNotContain(hits, h => h.Target == ms[2]);
     }
 
-    /// <summary>Issue 10 slip 10: CanCast tested the effect's Target field, so an effect that has not
+    /// <summary>CanCast tested the effect's Target field, so an effect that has not
     /// cast yet (Target null) and allows an empty target took any target, however far.</summary>
     [Fact]
     public void AShootingEffectCastsOnlyAtATargetInItsReach()
@@ -366,7 +366,7 @@ namespace Game.Tests
       Assert.True(Vector3.Distance(struck.transform.localPosition, V.transform.localPosition) < V.FightRange + 60f);
     }
 
-    /// <summary>Issue 10 slip 12: the ReactionCrit buff was added to the prefab bullet's Crit, which
+    /// <summary>The ReactionCrit buff was added to the prefab bullet's Crit, which
     /// each reaction overwrites from AMCombatCrit, so the buff did nothing.</summary>
     [Fact]
     public void AReactionCritBuffRaisesTheReactionsCrit()
@@ -548,7 +548,7 @@ namespace Game.Tests
       Assert.All(random.Nodes, n => Assert.Contains(n.PPT.PrefabCreature.name, kinds));
     }
 
-    /// <summary>Issue 10 slip 13: Mathf.Tan(30) took 30 radians, so the path climbed and never arrived.</summary>
+    /// <summary>Mathf.Tan(30) took 30 radians, so the path climbed and never arrived.</summary>
     [Fact]
     public void ABrokenLinePathZigzagsDownToItsTarget()
     {

@@ -409,7 +409,7 @@ namespace Game.Tests
       Assert.Equal("HX_1", Save().CacheGetString("Vehicle_HX_Aide"));
     }
 
-    // ---- the rules under the jobs
+    // ---- the rules under them
 
     [Fact]
     public void BallPowerStopsAtTheRanksCapAndTheSurplusIsLost()

@@ -1,4 +1,4 @@
-// The meta game (issue 8): store, merchant, missions, achievements, gambles, the bars, tutorials,
+// The meta game: store, merchant, missions, achievements, gambles, the bars, tutorials,
 // naming, the daily reset and clock, options, the back key, share and analytics.
 using System;
 using System.Collections.Generic;

@@ -40,7 +40,7 @@ namespace Game.Tests
           PlayerInfo.Instance.AddLevelClearInfo(city, li.Key, mask);
     }
 
-    /// <summary>What the fight does on a win (the FightGenerator issue): the clear written, the level
+    /// <summary>What the fight does on a win: the clear written, the level
     /// noted as just cleared, and the World scene loaded through the translator.</summary>
     static void WinAndReturn(string city, string level, int mask)
     {
