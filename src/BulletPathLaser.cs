@@ -44,15 +44,15 @@ public class BulletPathLaser : BulletPath
 				else
 				{
 					// A single shot hits the nearest creature found within SearchDistance.
-					float closet = float.MaxValue;
+					float closest = float.MaxValue;
 					GameObject target = null;
 					foreach (var obj in crts)
 					{
 						var dist = Vector3.Distance(obj.transform.localPosition, transform.localPosition);
-						if (closet > dist)
+						if (closest > dist)
 						{
 							target = obj;
-							closet = dist;
+							closest = dist;
 						}
 					}
 

@@ -55,7 +55,7 @@ public class BulletPathLineJump : BulletPath
 		{
 			if (TargetObject == null || TargetObject.GetComponent<Creature>().CurState == Creature.State.Dead)
 			{
-				GameObject closet = null;
+				GameObject closest = null;
 				var crts = Field.Instance.OverlapCreature(~(1 << m_bullet.Camp), transform.localPosition, JumpDistance);
 				float min_dist = float.MaxValue;
 				foreach (var obj in crts)
@@ -63,16 +63,16 @@ public class BulletPathLineJump : BulletPath
 					var dist = Vector3.Distance(obj.transform.localPosition, transform.localPosition);
 					if (min_dist > dist && Mathf.Abs(dist) > JumpDistanceMin && m_be_hits.IndexOf(obj) == -1)
 					{
-						closet = obj;
+						closest = obj;
 						min_dist = dist;
 					}
 				}
 
 				// 最近的目标，并且距离要大于最小跳转距离(避免原地震荡)
-				if (closet != null)
+				if (closest != null)
 				{
-					TargetObject = closet;
-					TargetPosition = closet.transform.localPosition;
+					TargetObject = closest;
+					TargetPosition = closest.transform.localPosition;
 
 					if (m_tail != null)
 					{

@@ -29,10 +29,10 @@ public class BulletPathTrace : BulletPath
 
 				var crts = Field.Instance.OverlapCreature(~(1 << GetComponent<Bullet>().Camp), transform.localPosition, TraceRadius);
 
-				float closet = float.MaxValue;
+				float closest = float.MaxValue;
 				foreach (var obj in crts)
 				{
-					if (Vector3.Distance(transform.localPosition, obj.transform.localPosition) < closet)
+					if (Vector3.Distance(transform.localPosition, obj.transform.localPosition) < closest)
 					{
 						// Only creatures ahead (less than 90 degrees from up) count, and the first
 						// one found is taken, not the nearest, because of the break.

@@ -14,24 +14,24 @@ public class EffectHealth : Effect
     {
         base.Active(caster, target);
 
-        float heath;
+        float heal;
         if (IsByRate)
         {
-            heath = target.CurHP * HealthRate;
+            heal = target.CurHP * HealthRate;
         }
         else
         {
-            heath = EffectBias.CalcResult(HealthValue);
+            heal = EffectBias.CalcResult(HealthValue);
             if (caster != null)
             {
-                heath = caster.AttribModifierRP.CalcResult(heath);
+                heal = caster.AttribModifierRP.CalcResult(heal);
             }
 
             // Example: 4 healing on level 2 gives 24.
-            heath *= target.Level * 3;
+            heal *= target.Level * 3;
         }
 
-        target.TakeHealth(heath);
+        target.TakeHealth(heal);
 
         EnableTargetFX(target);
     }

@@ -26,11 +26,11 @@ public class EffectHealthByTime : Effect
 
         if (Target != null)
         {
-            float heath = EffectBias.CalcResult(HealthValue);
+            float heal = EffectBias.CalcResult(HealthValue);
 
             if (Caster != null)
             {
-                heath = Caster.AttribModifierRP.CalcResult(heath);
+                heal = Caster.AttribModifierRP.CalcResult(heal);
             }
 
             m_counter += Time.deltaTime;
@@ -39,7 +39,7 @@ public class EffectHealthByTime : Effect
             if (m_counter > Duration)
             {
                 m_counter = 0f;
-                Target.TakeHealth(heath * Target.Level);
+                Target.TakeHealth(heal * Target.Level);
 
                 EnableTargetFX(Target);
             }

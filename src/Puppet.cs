@@ -214,25 +214,25 @@ public class Puppet : MonoBehaviour
 						DestroyObject (spawn_fx, PrepareTime + 1);
 					}
 
-					var temp_2 = Instantiate (Resources.Load ("Spawn/CreatureRaise")) as GameObject;
-					temp_2.transform.parent = CameraHandle.Instance.transform;
-					temp_2.transform.localScale = Vector3.one;
+					var raise = Instantiate (Resources.Load ("Spawn/CreatureRaise")) as GameObject;
+					raise.transform.parent = CameraHandle.Instance.transform;
+					raise.transform.localScale = Vector3.one;
 
 					
-					temp_2.transform.localPosition = local_pos + Vector3.back * ratio * 100;
-					temp_2.GetComponentInChildren<CreatureRaise> ().Duration = PrepareTime;
-					temp_2.GetComponentInChildren<CreatureRaise> ().IgnoreInWave = IgnoreInWave;
+					raise.transform.localPosition = local_pos + Vector3.back * ratio * 100;
+					raise.GetComponentInChildren<CreatureRaise> ().Duration = PrepareTime;
+					raise.GetComponentInChildren<CreatureRaise> ().IgnoreInWave = IgnoreInWave;
 
 
 					var my_sprite = this.gameObject.GetComponent<UISprite> ();
-					var raise_contruct_sprite = temp_2.GetComponentInChildren<UISprite> ();
+					var raise_contruct_sprite = raise.GetComponentInChildren<UISprite> ();
 
 					raise_contruct_sprite.atlas = my_sprite.atlas;
 					raise_contruct_sprite.spriteName = my_sprite.spriteName;
 					
 					// Destroyed exactly when the Spawning state ends, because PrepareTime is its
 					// lifetime.
-					DestroyObject (temp_2, PrepareTime);
+					DestroyObject (raise, PrepareTime);
 				} 
 				else 
 				{

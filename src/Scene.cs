@@ -20,8 +20,8 @@ public class Scene : MonoBehaviour {
     /// "Handle" is kept.
     /// </summary>
     public void Create() {
-        var treans = GetComponentsInChildren<Transform>();
-        foreach (var t in treans)
+        var transforms = GetComponentsInChildren<Transform>();
+        foreach (var t in transforms)
         {
             if (t.name == "Handle")
             {
