@@ -102,7 +102,6 @@ namespace UnityEngine
   {
     internal readonly MonoBehaviour m_owner;
     internal readonly IEnumerator m_routine;
-    internal bool m_at_end_of_frame;
 
     internal Coroutine(MonoBehaviour owner, IEnumerator routine)
     {
@@ -113,18 +112,15 @@ namespace UnityEngine
     // Runs to the next yield; false once the routine has ended or thrown.
     internal bool Step()
     {
-      bool more;
       try
       {
-        more = m_routine.MoveNext();
+        return m_routine.MoveNext();
       }
       catch (Exception e)
       {
         Engine.ReportException(e, m_owner, "coroutine");
         return false;
       }
-      m_at_end_of_frame = more && m_routine.Current is WaitForEndOfFrame;
-      return more;
     }
   }
 }

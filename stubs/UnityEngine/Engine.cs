@@ -310,7 +310,7 @@ namespace UnityEngine
     {
       foreach (Coroutine co in s_coroutines.ToArray())
       {
-        if (co.m_at_end_of_frame != end_of_frame) continue;
+        if ((co.m_routine.Current is WaitForEndOfFrame) != end_of_frame) continue;
         if (co.m_owner.m_destroyed || !co.m_owner.m_go.activeInHierarchy || !co.Step()) s_coroutines.Remove(co);
       }
     }
