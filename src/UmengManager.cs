@@ -2,11 +2,6 @@ using UnityEngine;
 
 public class UmengManager : MonoBehaviour {
 	
-	/// <summary>
-	/// Last pause state reported by the engine.
-	/// </summary>
-	bool isPause = false;
-	
 	void Awake()
 	{
 		DontDestroyOnLoad(transform.gameObject);
@@ -23,7 +18,6 @@ public class UmengManager : MonoBehaviour {
 		{
 			Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
 		}
-		isPause = pauseStatus;
 	}
 	
 	void OnApplicationQuit ()
