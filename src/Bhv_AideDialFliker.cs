@@ -38,8 +38,9 @@ public class Bhv_AideDialFliker : MonoBehaviour
 		{
 			// A change of sign between the two signed deltas, near the marker, means the marker's angle
 			// lies between the previous and current arrow angles; opposite it, the sign flips too.
-			if( Mathf.Sign( Mathf.DeltaAngle( m_angle_prev, m_angle_self ) ) != Mathf.Sign( Mathf.DeltaAngle( DialogAideGain.Instance.RootArrow.transform.localEulerAngles.z, m_angle_self ) )
-				&& Mathf.Abs( Mathf.DeltaAngle( m_angle_prev, m_angle_self ) ) < 90f )
+			float prev_to_self = Mathf.DeltaAngle( m_angle_prev, m_angle_self );
+			if( Mathf.Sign( prev_to_self ) != Mathf.Sign( Mathf.DeltaAngle( DialogAideGain.Instance.RootArrow.transform.localEulerAngles.z, m_angle_self ) )
+				&& Mathf.Abs( prev_to_self ) < 90f )
 			{
 				for( int i = 0; i < Tweeners.Length; ++i )
 				{
