@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class UILabelLanguageScale : MonoBehaviour
 {
@@ -8,7 +9,7 @@ public class UILabelLanguageScale : MonoBehaviour
     public int ScaleKr;
     public int ScaleEn;
 
-    private readonly System.Collections.Generic.List<UILabel> mHiddenLabels = new System.Collections.Generic.List<UILabel>();
+    private readonly List<UILabel> m_hidden_labels = new List<UILabel>();
 
     void Start()
     {
@@ -50,11 +51,11 @@ public class UILabelLanguageScale : MonoBehaviour
         // 缩放
         if (sl > 0)
         {
-            foreach (var h in mHiddenLabels)
+            foreach (var h in m_hidden_labels)
             {
                 if (h != null) h.gameObject.SetActive(true);
             }
-            mHiddenLabels.Clear();
+            m_hidden_labels.Clear();
             foreach (var p in GetComponentsInChildren<UILabel>())
             {
                 p.transform.localScale = new Vector3(sl * Mathf.Sign(p.transform.localScale.x), sl * Mathf.Sign(p.transform.localScale.y), 1);
@@ -64,7 +65,7 @@ public class UILabelLanguageScale : MonoBehaviour
         {
             foreach (var p in GetComponentsInChildren<UILabel>())
             {
-                mHiddenLabels.Add(p);
+                m_hidden_labels.Add(p);
                 p.gameObject.SetActive(false);
             }
         }
