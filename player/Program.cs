@@ -67,7 +67,7 @@ namespace Player
     }
 
     /// <summary>The engine's count of exceptions thrown by the game's messages (Engine.s_exceptions).</summary>
-    static int EngineExceptions()
+    public static int EngineExceptions()
     {
       try
       {

@@ -1,6 +1,5 @@
 // World map, cities and levels: the city flow's screens, reached by taps from the world map.
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -67,12 +66,6 @@ namespace Game.Tests
       if (SceneWorld.Instance.CurContent.GetComponent<DialogReadyConfirm>() != null)
         Boot.Run("tap UIBtnMsgClose", "wait 0.5");
       Boot.Run("tap ItemLevel(Clone)#" + idx, "wait 1");
-    }
-
-    /// <summary>The exceptions that the game's messages threw since the engine started (Engine.s_exceptions).</summary>
-    static int EngineExceptions()
-    {
-      return (int)typeof(Host).Assembly.GetType("UnityEngine.Engine").GetField("s_exceptions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 
     static T Find<T>(string name) where T : Component
@@ -245,7 +238,7 @@ namespace Game.Tests
       Boot.Run("tap ReadyBall(Clone)#1", "tap ReadyBall(Clone)#1", "wait 1");   // the choices shown and put away
       Boot.Run("tap ReadyBall(Clone)#1", "tap ReadyBall(Clone)#1", "wait 1");   // picked and put back before they show
       Assert.Equal(6, Ready().GetComponentsInChildren<ReadyBall>().Length);
-      Assert.Equal(0, EngineExceptions());
+      Assert.Equal(0, Player.Program.EngineExceptions());
     }
 
     [Fact]
