@@ -290,7 +290,7 @@ public class Common : MonoBehaviour
   private AsyncOperation m_cache_async_op;
   void Update()
   {
-    m_start_counter += Time.fixedDeltaTime;
+    m_start_counter += Time.unscaledDeltaTime;
 
     if( Input.GetKeyDown( KeyCode.Escape ) && m_mask_counter <= 0)
     {
@@ -710,7 +710,7 @@ public class Common : MonoBehaviour
   // Utility
   public static System.DateTime GetTimeSnap( System.DateTime dt, int[] snap )
   {
-    int h = 0;
+    int h = snap[snap.Length-1];
     for( int i = 1 ; i < snap.Length ; i++ )
     {
       if( snap[i] > dt.Hour )
@@ -720,7 +720,7 @@ public class Common : MonoBehaviour
       }
     }
 
-    if( h > 0 )
+    if( h >= 0 )
     {
       return new System.DateTime( dt.Year, dt.Month, dt.Day, h, 0, 0 );
     }

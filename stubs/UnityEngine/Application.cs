@@ -93,7 +93,7 @@ namespace UnityEngine
     }
     internal static float time { get { return s_time; } }
     internal static float realtimeSinceStartup { get { return s_real; } }
-    internal static float unscaledDeltaTime { get { return s_unscaled_delta; } }
+    public static float unscaledDeltaTime { get { return s_unscaled_delta; } }
     internal static int frameCount { get { return Engine.s_frame; } }
 
     internal static void Reset()

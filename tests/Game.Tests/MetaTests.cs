@@ -385,6 +385,9 @@ namespace Game.Tests
     {
       World();
       Assert.InRange((DateTime.Parse(Common.Instance.CurRealTime) - DateTime.Now).TotalMinutes, -1, 1);
+      DateTime before = DateTime.Parse(Common.Instance.CurRealTime);
+      Boot.Run("wait 30");                                    // the game's clock keeps time with the frames
+      Assert.InRange((DateTime.Parse(Common.Instance.CurRealTime) - before).TotalSeconds, 29, 32);
       DateTime next = DateTime.Parse(P.NextRefreshTime);
       Assert.Equal(6, next.Hour);
       Assert.Equal(DateTime.Now.Date.AddDays(1), next.Date);
