@@ -766,9 +766,9 @@ public class Creature : MonoBehaviour
 		{
 			PlayAnimation("idle", true, DefaultFramePerSecondForMove);
 			
-			// frames counts the sprites matching the prefix. When idle sprites exist, the move
+			// frames counts the sprites matching the prefix. When no idle sprites exist, the move
 			// animation is played in their place.
-			if (m_sprite_anim.frames != 0)
+			if (m_sprite_anim.frames == 0)
 			{
 				PlayAnimation("move", true, DefaultFramePerSecondForMove);
 			}

@@ -203,9 +203,10 @@ public class LooterMainMode : MonoBehaviour {
 
     private void NextTokenLoot()
     {
-        // An empty LootBallStuff list leaves the previous key, rank and timer in place.
+        // An empty LootBallStuff list drops no token.
         if (PlayerInfo.Instance.CurLevel.LootBallStuff.Length == 0)
         {
+            m_token_loot_next = float.MaxValue;
             return;
         }
 
@@ -451,7 +452,7 @@ public class LooterMainMode : MonoBehaviour {
         if (PlayerInfo.Instance.CurLevel.Mode == WorldDB.LevelMode.Tower)
         {
             Monster mons = crt.gameObject.GetComponent<Monster>();
-            if (mons != null && mons.Proto.Key.Contains("Hero"))
+            if (mons != null && mons.Proto.Key.Contains("Hero") && PlayerInfo.Instance.CurLevel.LootBallStuff.Length > 0)
             {
                 // Killing a Tower hero dumps every remaining token up to the cap at once, spread
                 // vertically by plus or minus 10.

@@ -35,7 +35,7 @@ namespace Game.Tests
 
     /// <summary>A saved player on the map (Play: Load), then Peach Garden's idx-th level through its ready
     /// dialog's Start, under way.</summary>
-    static void Level(int idx, bool hints = false)
+    static void Level(int idx, bool hints = false, Action setup = null)
     {
       Boot.NewSave();
       Boot.Start();
@@ -47,7 +47,10 @@ namespace Game.Tests
       Boot.Start();
       if (!hints)
         Boot.NoHints();
-      Boot.Run("tap UIBtnMsgPlay", "wait 3", "tap UIBtnMsgCity#1", "wait 2");
+      Boot.Run("tap UIBtnMsgPlay", "wait 3");
+      if (setup != null)
+        setup();
+      Boot.Run("tap UIBtnMsgCity#1", "wait 2");
       if (SceneWorld.Instance.CurContent.GetComponent<DialogReadyConfirm>() == null)
         Boot.Run("tap ItemLevel(Clone)#" + idx, "wait 1");
       Boot.Run("tap UIBtnMsgStart");
@@ -163,6 +166,22 @@ namespace Game.Tests
       V.Crt.OnTakeDamage += (hiter, e, behit, src, ret) => { if (hiter == bomber) damage = src; };
       Until(() => bomber.CurState == Creature.State.Dead, 10);
       Assert.Equal(100 * FightGenerator.Instance.DifficultRate, damage, 2);   // AI_Bomber.ContractDamage 100
+    }
+
+    [Fact]
+    public void ACreatureIdlesWithItsIdleSpritesOrElseWithItsMoveSprites()
+    {
+      Training();
+      HoldFire();
+      UIAtlas atlas = ((GameObject)Resources.Load("Fight/Atlas")).GetComponent<UIAtlas>();
+      atlas.spriteList = new[] { "idle_0", "move_0" }.Select(n => new UIAtlas.Sprite { name = n }).ToList();
+      Creature idler = Spawn("HumanA01", 0, 300);
+      idler.IdleForce();
+      Assert.Equal("idle_", idler.GetComponentInChildren<UISpriteAnimation>().namePrefix);
+      atlas.spriteList = new[] { "move_0" }.Select(n => new UIAtlas.Sprite { name = n }).ToList();
+      Creature mover = Spawn("HumanA01", 100, 300);
+      mover.IdleForce();
+      Assert.Equal("move_", mover.GetComponentInChildren<UISpriteAnimation>().namePrefix);
     }
 
     // ---- 12. status effects
@@ -624,6 +643,17 @@ namespace Game.Tests
       ls.LootCount = 3;
       m.Dead();
       Assert.Equal(3, CameraHandle.Instance.GetComponentsInChildren<LootItem>().Count(l => l.Loot == LooterSign.LootType.GP_2));
+    }
+
+    [Fact]
+    public void ALevelWithoutTokensDropsNoneHoweverLongItLasts()
+    {
+      Level(1, false, () => WorldDB.Instance.Cities[0].Levels[0].LootBallStuff = new string[0]);
+      Boot.Run("wait 101");
+      HoldFire();
+      foreach (Creature m in new[] { Spawn("Swordman02", 0, 300), Spawn("Swordman02", 100, 300), Spawn("Swordman02", -100, 300) })
+        m.Dead();
+      Assert.DoesNotContain(CameraHandle.Instance.GetComponentsInChildren<LootItem>(), l => l.name.StartsWith("LootToken"));
     }
 
     // ---- wave spawns and the reaction attack's target
