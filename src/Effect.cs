@@ -177,10 +177,8 @@ public class Effect : MonoBehaviour {
             if (effect == null)
             {
                 effect = GameObject.Instantiate(prefab_effect) as Effect;
-                // The bias is copied only onto fresh instances; the Overlying path keeps the bias
-                // the prefab instance already has.
-                effect.UpdateEfectBias(prefab_effect.EffectBias);
             }
+            effect.UpdateEfectBias(prefab_effect.EffectBias);
 
             effect.transform.parent = owner.transform;
             effect.transform.localPosition = Vector3.zero;

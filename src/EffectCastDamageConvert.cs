@@ -72,9 +72,8 @@ public class EffectCastDamageConvert : Effect {
         if (m_is_trigger)
         {
             m_damage_counter += damage_src;
-            // Starts at x1.0 but falls to 0 after the first hit, e.g. 50 damage taken * 0.1 gives
-            // x5.
-            Target.AttribModifierAP.SetMul(m_handle, Mathf.Min(MaxDamage, m_damage_counter * ConvertRate));
+            // Starts at x1.0 and grows with the damage taken, e.g. 50 damage taken * 0.1 gives x6.
+            Target.AttribModifierAP.SetMul(m_handle, 1.0f + Mathf.Min(MaxDamage, m_damage_counter * ConvertRate));
         }
     }
 }

@@ -82,6 +82,7 @@ public class EffectShootBullet : Effect
         base.Active(caster, target);
 
         m_shoot_counter = 0;
+        m_is_over = false;
 
         // The reduction is applied to this cast only; ReduceBulletCount is then zeroed, so later
         // casts fire the full count unless it is set again.
