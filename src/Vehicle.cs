@@ -466,12 +466,12 @@ public class Vehicle : MonoBehaviour
 						foreach(GameObject go_blt in a.PrefabBullets) {
                         	// This changes the shared prefab assets, not instances, so it affects
                         	// every bullet later made from them.
-                        	go_blt.GetComponent<EffectDirectDamage>().EffectBias.AddMul(1.0f + bi.Param/100f);
+                        	go_blt.GetComponent<EffectDirectDamage>().EffectBias.SetMul("VehicleBuff", 1.0f + bi.Param/100f);
 						}
 					}
                     break;
                 case VehicleDB.BoostType.ReactionDamage:
-                    PrefabBulletFight.GetComponent<EffectDirectDamage>().EffectBias.AddMul(1.0f + bi.Param/100f);
+                    PrefabBulletFight.GetComponent<EffectDirectDamage>().EffectBias.SetMul("VehicleBuff", 1.0f + bi.Param/100f);
                     break;
 
                 case VehicleDB.BoostType.AideShootCrit:
